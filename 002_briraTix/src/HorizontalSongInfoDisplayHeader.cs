@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class HorizontalSongInfoDisplayHeader : HorizontalDisplayHeader
+{
+	public override void Recycle()
+	{
+		// The pool is chosen from the group's size type, so Data must still be set here; ClearData
+		// therefore runs after the object is returned.
+		PoolManager.PoolType pool = ((HeaderDisplayGroup)Data.ObjectData).DisplaySizeType ==
+		                            HeaderDisplayGroup.SizeType.LARGE
+			? PoolManager.PoolType.HORIZONTAL_SONG_INFO_DISPLAY_HEADER_LARGE
+			: PoolManager.PoolType.HORIZONTAL_SONG_INFO_DISPLAY_HEADER;
+
+		PoolManager.instance.Recycle(pool, gameObject);
+		ClearData();
+	}
+}

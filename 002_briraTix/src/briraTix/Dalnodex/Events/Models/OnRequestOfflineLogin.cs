@@ -1,0 +1,9 @@
+namespace briraTix.Dalnodex.Events.Models
+{
+	/// <summary>
+	/// Carries no data; posting it is the whole signal.
+	/// </summary>
+	public class OnRequestOfflineLogin
+	{
+	}
+}

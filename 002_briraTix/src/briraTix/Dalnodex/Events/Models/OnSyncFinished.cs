@@ -1,0 +1,12 @@
+namespace briraTix.Dalnodex.Events.Models
+{
+	/// <summary>
+	/// Carries no data; posting it is the whole signal.
+	/// </summary>
+	public class OnSyncFinished
+	{
+		public OnSyncFinished ()
+		{
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using briraTix.Dalnodex.Models;
+using briraTix.Dalnodex.Events;
+namespace briraTix.Dalnodex.Events
+{
+	/// <summary>
+	/// Declared outside briraTix.Dalnodex.Events.Models, so EventBus registers no listeners for it.
+	/// </summary>
+	public class OnRequestAlbumsForUserSongs
+	{
+
+		public List<int> ListSongsID;
+
+		public Action<bool,List<AlbumInfo>> FinishCallback;
+	}
+}

@@ -1,0 +1,7 @@
+namespace briraTix.Dalnodex.Ui {
+    /// <summary>
+    /// Empty portrait variant; its type alone is what IsPortraitLayout checks for.
+    /// </summary>
+    public class MainMenuPortraitLayout : MainMenuLayoutBase {
+    }
+}

@@ -1,5 +1,4 @@
 using System;
-using briraTix.Dalnodex.Enum.CreationOptionsMasked;
 namespace briraTix.Dalnodex.Models
 {
     public class UserSong : IDisplayData, IComparable, IEquatable<UserSong>

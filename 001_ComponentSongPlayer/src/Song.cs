@@ -1,10 +1,12 @@
-using Component_SongPlayer.NAudio;
+using NAudio.Midi;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace Component_SongPlayer
 {
+    using NAudio = NAudio.Midi;
+
     /// <summary>
     /// A class that represents a song
     /// </summary>
@@ -353,7 +355,7 @@ namespace Component_SongPlayer
             {
                 return Event.Type.Modulation;
             }
-            else if (controlChangeEvent.Controller == MidiController.Pan || controlChangeEvent.Controller == MidiController.Balance)
+            else if (controlChangeEvent.Controller == MidiController.Pan || controlChangeEvent.Controller == (MidiController)8)
             {
                 return Event.Type.Pan;
             }

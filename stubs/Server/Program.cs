@@ -1,0 +1,2 @@
+// Stand-in for the app's backend API and its site pages: starts the server that ServerApp builds.
+Server.ServerApp.Build(args).Run();

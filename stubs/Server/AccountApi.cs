@@ -64,8 +64,6 @@ namespace Server
                 {
                     ["password"] = type == "email" ? Str(body, "password") : "",
                     ["social"] = type == "email" ? new JsonObject() : new JsonObject { [type] = socialId },
-                    ["library"] = new JsonObject(), ["history"] = new JsonArray(), ["completed"] = new JsonArray(), ["sessions"] = new JsonArray(),
-                    ["recordings"] = new JsonArray(), ["engagement"] = new JsonArray(), ["notifications"] = new JsonArray(),
                     ["profile"] = new JsonObject
                     {
                         ["id"] = id, ["email"] = email, ["firstName"] = Str(body, "firstName"), ["lastName"] = Str(body, "lastName"),
@@ -75,7 +73,7 @@ namespace Server
                         ["hasAccessToLessons"] = 0, ["subscriptions"] = new JsonArray()
                     }
                 };
-                store.Users.Add(user);
+                store.AddUser(user);
                 if (type == "email")
                 {
                     Mail(app, store, request, email, "verify", "Confirm your briraTix account", "/account/verify/");

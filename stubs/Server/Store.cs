@@ -12,7 +12,7 @@ namespace Server
     public class Store
     {
         /// <summary>
-        /// Per-user lists a seeded user may leave out.
+        /// Per-user lists, empty until used.
         /// </summary>
         private static readonly string[] UserLists = { "history", "completed", "sessions", "recordings", "engagement", "notifications" };
 
@@ -51,13 +51,28 @@ namespace Server
             this.Requests = this.Load("requests.json").AsArray();
             foreach (var user in this.Users)
             {
-                user["social"] ??= new JsonObject();
-                user["library"] ??= new JsonObject();
-                foreach (var list in UserLists)
-                {
-                    user[list] ??= new JsonArray();
-                }
+                WithLists(user);
             }
+        }
+
+        /// <summary>
+        /// Adds a user of a password and a profile, with empty lists.
+        /// </summary>
+        public void AddUser(JsonNode user)
+        {
+            this.Users.Add(WithLists(user));
+        }
+
+        private static JsonNode WithLists(JsonNode user)
+        {
+            user["social"] ??= new JsonObject();
+            user["library"] ??= new JsonObject();
+            foreach (var list in UserLists)
+            {
+                user[list] ??= new JsonArray();
+            }
+
+            return user;
         }
 
         private JsonNode Load(string file)

@@ -35,7 +35,7 @@ namespace UnityEngine
         private static double lastFrame;
 
         /// <summary>
-        /// Runs at the end of every frame, after LateUpdate; the audio stand-in pulls its sources here.
+        /// Runs at the end of every frame, after LateUpdate and the pull of the frame's audio.
         /// </summary>
         public static event Action FrameEnded;
 
@@ -323,6 +323,7 @@ namespace UnityEngine
             }
 
             SendToRunning(behaviours, "LateUpdate");
+            AudioOutput.Pull(Time.unscaledDeltaTime);
             FrameEnded?.Invoke();
             foreach (Coroutine c in coroutines.Where(c => c.Waiting is WaitForEndOfFrame).ToList())
             {

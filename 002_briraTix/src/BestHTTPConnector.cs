@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using BestHTTP;
-using BestHTTP.Forms;
 
 /// <summary>
 /// Static helpers around BestHTTP: every request uses a 10 s connect and 15 s response timeout

@@ -34,6 +34,10 @@ public static class EnvironmentVariables
 	{
 		get
 		{
+			if (EnvironmentVariables.Server != null)
+			{
+				return EnvironmentVariables.Server;
+			}
 			switch (EnvironmentVariables.currentEnvironment)
 			{
 			case EnvironmentType.Production:
@@ -56,6 +60,10 @@ public static class EnvironmentVariables
 	{
 		get
 		{
+			if (EnvironmentVariables.Server != null)
+			{
+				return EnvironmentVariables.Server;
+			}
 			switch (EnvironmentVariables.currentEnvironment)
 			{
 			case EnvironmentType.Production:
@@ -71,6 +79,29 @@ public static class EnvironmentVariables
 			default:
 				return "";
 			}
+		}
+	}
+
+	/// <summary>
+	/// The host whose name lookup tells whether the device is online: the server's when BRIRATIX_SERVER is set.
+	/// </summary>
+	public static string ConnectivityHost
+	{
+		get
+		{
+			return EnvironmentVariables.Server != null ? new System.Uri(EnvironmentVariables.Server).Host : "www.google.com";
+		}
+	}
+
+	/// <summary>
+	/// The server named by the BRIRATIX_SERVER setting (e.g. http://127.0.0.1:5055), null when it is not set.
+	/// </summary>
+	private static string Server
+	{
+		get
+		{
+			string server = System.Environment.GetEnvironmentVariable("BRIRATIX_SERVER");
+			return string.IsNullOrEmpty(server) ? null : server.TrimEnd('/');
 		}
 	}
 

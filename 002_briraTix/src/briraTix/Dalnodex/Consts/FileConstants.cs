@@ -1,5 +1,4 @@
 using System.IO;
-using briraTix.Dalnodex.Logging;
 using NPlugins.Sqlite;
 using UnityEngine;
 

@@ -67,6 +67,46 @@ namespace briraTix.Dalnodex.DataAccess
         }
 
         /// <summary>
+        /// Appends a statement to the shared dbCommand, its @0, @1... bound to the values given
+        /// (renamed so that each statement of a command keeps its own).
+        /// </summary>
+        protected void AddStatement(string sql, params object[] values)
+        {
+            string prefix = "@p" + dbCommand.Parameters.Count + "_";
+            dbCommand.CommandText += sql.Replace("@", prefix) + ";";
+            for (int i = 0; i < values.Length; i++)
+            {
+                IDbDataParameter parameter = dbCommand.CreateParameter();
+                parameter.ParameterName = prefix + i;
+                parameter.Value = values[i] ?? DBNull.Value;
+                dbCommand.Parameters.Add(parameter);
+            }
+        }
+
+        /// <summary>
+        /// Dates are kept as text that SafeDateTimeParse reads back.
+        /// </summary>
+        protected static string DateText(DateTime date)
+        {
+            return date.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        protected string Text(string column)
+        {
+            return dbReader[column] as string;
+        }
+
+        protected int Number(string column)
+        {
+            return Convert.ToInt32(dbReader[column]);
+        }
+
+        protected bool Flag(string column)
+        {
+            return Convert.ToBoolean(dbReader[column]);
+        }
+
+        /// <summary>
         /// Empty, "0", "0000-00-00" and unparseable text all map to DateTime.MinValue instead of
         /// throwing.
         /// </summary>
@@ -91,14 +131,14 @@ namespace briraTix.Dalnodex.DataAccess
 
         /// <summary>
         /// readDataAction must read through the shared dbReader while inside the call; the reader
-        /// is closed as soon as it returns.
+        /// is closed as soon as it returns. The query's @0, @1... take the values given.
         /// </summary>
-        protected void ReadData(string query, Action readDataAction, Action<SqliteException> exceptionAction = null)
+        protected void ReadData(string query, Action readDataAction, Action<SqliteException> exceptionAction = null, params object[] values)
         {
             using (dbCommand = dbConnection.CreateCommand())
             {
                 dbCommand.Connection = dbConnection;
-                dbCommand.CommandText = query;
+                AddStatement(query, values);
 
                 try
                 {

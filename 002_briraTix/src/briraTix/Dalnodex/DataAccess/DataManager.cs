@@ -7,14 +7,11 @@ using briraTix.Dalnodex.Environment;
 using System;
 using System.Text;
 using briraTix.Dalnodex.Enum;
-using briraTix.Dalnodex.Enum.Search;
-using UnityEngine.UI;
+using static briraTix.Dalnodex.Enum.Search;
 using briraTix.Dalnodex.Utilities;
 using System.IO;
 using System.Linq;
 using System.Globalization;
-using briraTix.Dalnodex.AudioPlayer;
-using UnityEngine.SceneManagement;
 using briraTix.Login;
 using briraTix.Dalnodex.DataAccess;
 using BestHTTP;
@@ -186,7 +183,7 @@ namespace briraTix.Dalnodex.DataAccess {
 			System.Net.IPHostEntry host;
 
 			try {
-				host = System.Net.Dns.GetHostEntry("www.google.com");
+				host = System.Net.Dns.GetHostEntry(EnvironmentVariables.ConnectivityHost);
 				return true;
 			}
 			catch {
@@ -200,7 +197,7 @@ namespace briraTix.Dalnodex.DataAccess {
 
 			try {
 				System.Net.IPHostEntry host;
-				host = System.Net.Dns.GetHostEntry("www.google.com");
+				host = System.Net.Dns.GetHostEntry(EnvironmentVariables.ConnectivityHost);
 				
 				_isInternetConnected = true;
 				OfflineMode = false;
@@ -628,7 +625,7 @@ namespace briraTix.Dalnodex.DataAccess {
 			Action<BestHTTPConnector.HTTPErrorResponseCode> callBackFailed = ( error) => {
 				Debug.Log ("Chg Pwd Server failed with error: " + error );
 
-				if( error == BestHTTPConnector.HTTPErrorResponseCode.Error || error==BestHTTPConnector.HTTPErrorResponseCode.Result) {
+				if( error == BestHTTPConnector.HTTPErrorResponseCode.Error || error==BestHTTPConnector.HTTPErrorResponseCode.None) {
 					onPasswordChangeComplete(DisplayableMessage.ChangePasswordMissmatch);
 				}
 				else {

@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using BestHTTP;
 using static BestHTTPConnector;
 using Newtonsoft.Json;
-using TabsLogger;
 using briraTix.Dalnodex.Models;
 using UnityEngine;
 
@@ -23,7 +22,7 @@ namespace briraTix.Dalnodex.DataAccess
             get { return instance ?? (instance = new ExternalDataManager()); }
         }
 
-        private string _constantKey = "YOUR_API_HASH_KEY";
+        private string _constantKey = System.Environment.GetEnvironmentVariable("BRIRATIX_API_KEY") ?? "YOUR_API_HASH_KEY";
         private string _authorization = "X-Authorization";
 
         public static Action<string> OnTimeOut;

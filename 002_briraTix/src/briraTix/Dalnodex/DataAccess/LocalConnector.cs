@@ -3,7 +3,6 @@ using System.Data;
 using System.IO;
 using UnityEngine;
 using Mono.Data.Sqlite;
-using UnityEngine.iOS;
 
 namespace briraTix.Dalnodex.DataAccess
 {

@@ -4,12 +4,8 @@ using System.Data;
 using System.Linq;
 using System.Threading;
 using Newtonsoft.Json.Linq;
-using briraTix.Dalnodex.DataAccess.Interfaces;
 using briraTix.Dalnodex.Enum;
-using briraTix.Dalnodex.Logging;
 using briraTix.Dalnodex.Models;
-using briraTix.Dalnodex.Stores;
-using briraTix.Dalnodex.UI.API;
 using briraTix.Dalnodex.Utilities;
 using UnityEngine;
 
@@ -285,7 +281,7 @@ namespace briraTix.Dalnodex.DataAccess {
 
         /// <summary>
         /// The callback reports a DisplayableMessage instead of a bool, so success means exactly
-        /// SUCCESS.
+        /// None.
         /// </summary>
         public void TestGetChords () {
             SongInfo song = new SongInfo ();
@@ -293,7 +289,7 @@ namespace briraTix.Dalnodex.DataAccess {
             Debug.Log ("get chords from server ");
 
             Action<DisplayableMessage, string> myCallback = (p_success, p_chords) => {
-                if (p_success == DisplayableMessage.SUCCESS) {
+                if (p_success == DisplayableMessage.None) {
                     Debug.Log ("get chords success  " + p_chords);
                 } else {
                     Debug.Log ("get chords  failed ");
@@ -341,7 +337,7 @@ namespace briraTix.Dalnodex.DataAccess {
             songInfo.FavoriteFlag = false;
             songInfo.SongInfo = new SongInfo ();
             Action<DisplayableMessage, string, DateTime> myCallback = (p_success, p_value, p_transDateTime) => {
-                if (p_success == DisplayableMessage.SUCCESS) {
+                if (p_success == DisplayableMessage.None) {
                     Debug.Log ("dw midi url success " + p_value);
                 } else {
                     Debug.Log ("dw midi url failed " + p_value);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using briraTix.Dalnodex.Controller;
 using briraTix.Dalnodex.Events;
 using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Models;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using briraTix.Dalnodex.Models;
 using briraTix.Dalnodex.Enum;
-using briraTix.Dalnodex.Enum.Search;
+using static briraTix.Dalnodex.Enum.Search;
 using UnityEngine;
 
 namespace briraTix.Dalnodex.DataAccess

@@ -1,21 +1,29 @@
 using System;
 using System.IO;
+using System.Linq;
+using Microsoft.AspNetCore.Builder;
 using Xunit;
 
 namespace Dalnodex.Tests
 {
     /// <summary>
     /// The app's singletons (DataManager, ExternalDataManager, DataTransferURL) read their settings once, so
-    /// the tests that use them share one set of temporary folders.
+    /// the tests that use them share one set of temporary folders and one server stand-in on this machine.
     /// </summary>
-    public sealed class AppFixture
+    public sealed class AppFixture : IDisposable
     {
+        private readonly WebApplication server;
+
         public AppFixture()
         {
             string root = Path.Combine(Path.GetTempPath(), "briraTix-tests-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(root, "persistent"));
             Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(root, "data"));
             Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", Path.Combine(root, "cache"));
+            Environment.SetEnvironmentVariable("BRIRATIX_API_KEY", "k3y-of-16-chars!");
+            this.server = Server.ServerApp.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            this.server.StartAsync().GetAwaiter().GetResult();
+            Environment.SetEnvironmentVariable("BRIRATIX_SERVER", this.server.Urls.First());
         }
 
         /// <summary>
@@ -24,6 +32,11 @@ namespace Dalnodex.Tests
         public static string Unique(string prefix)
         {
             return prefix + Guid.NewGuid().ToString("N").Substring(0, 12);
+        }
+
+        public void Dispose()
+        {
+            this.server.StopAsync().GetAwaiter().GetResult();
         }
     }
 

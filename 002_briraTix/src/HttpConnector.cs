@@ -10,7 +10,7 @@ public class HttpConnector : MonoBehaviour
 		bool result;
 		try
 		{
-			System.Net.Dns.GetHostEntry("www.google.com");
+			System.Net.Dns.GetHostEntry(EnvironmentVariables.ConnectivityHost);
 			result = true;
 		}
 		catch (Exception ex)

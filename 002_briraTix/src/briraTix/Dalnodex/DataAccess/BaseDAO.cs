@@ -91,6 +91,9 @@ namespace briraTix.Dalnodex.DataAccess
             return date.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// Text, Number and Flag read a column of dbReader's current row.
+        /// </summary>
         protected string Text(string column)
         {
             return dbReader[column] as string;

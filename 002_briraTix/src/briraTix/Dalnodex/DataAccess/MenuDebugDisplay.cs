@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using briraTix.Dalnodex.Logging;
 using briraTix.Dalnodex.Models;
 using UnityEngine;
 using UnityEngine.UI;

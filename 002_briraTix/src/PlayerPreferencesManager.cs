@@ -23,11 +23,7 @@ public static class PlayerPreferencesManager
     
     private static readonly string VolumeSettingKey = "VolumeSetting";
     private static readonly float VolumeSettingDefault = 1f;
-    /// <summary>
-    /// Never assigned, so it stays null, and the max stored songs getter and setter below pass a
-    /// null key to PlayerPrefs.
-    /// </summary>
-    private static readonly string MaxStoredSongsKey;
+    private static readonly string MaxStoredSongsKey = "MaxStoredSongs";
     private static readonly string MusicMutedKey = "MusicMuted";
     private static readonly bool MusicMutedDefault = false;
     private static readonly string UserLoggedOutKey = "UserLoggedOut";

@@ -3,7 +3,7 @@ using System;
 using briraTix.Dalnodex.DataAccess;
 using briraTix.Dalnodex.Models;
 using briraTix.Dalnodex.Ui;
-using briraTix.Dalnodex.Ui.Login;
+using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Utilities;
 
 namespace briraTix.Login
@@ -73,7 +73,7 @@ namespace briraTix.Login
                     });
                 }
                 else
-                    onLoginComplete(LoginResults.Failure, MonoBehaviourSingleton<GuiManager>.Instance.UserProfile, null);
+                    onLoginComplete(LoginResults.Failure, MonoBehaviourSingleton<GuiManager>.Instance.UserProfile, new LoginData { Email = p_newEmail });
             });
         }
         public void OfflineLogin(LoginData p_loginData, Action<LoginResults, UserProfile, LoginData> onLoginComplete = null)
@@ -209,7 +209,7 @@ namespace briraTix.Login
                         AppleSignInConnector.instance.SignInWithApple
                             ((p_source, p_logInEventArgs) =>
                             {
-                                if (p_logInEventArgs.ErrorType == AppleAuthLoginErrorType.Success)
+                                if (p_logInEventArgs.ErrorType == RequestErrorType.NONE)
                                 {
                                     UnityEngine.Debug.Log($"apple Sign In Success { p_logInEventArgs.LoginData.Email } apple ID { p_logInEventArgs.LoginData.AppleId }");
                                     MonoBehaviourSingleton<GuiManager>.Instance.UserProfile = new UserProfile

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Analytics;
 using briraTix.Dalnodex.Models;
-using briraTix.Dalnodex.Stats;
 
 namespace briraTix.Dalnodex.DalnodexAnalytics
 {

@@ -1,13 +1,11 @@
 using OneSignalPush.MiniJSON;
 using System.Collections.Generic;
 using UnityEngine;
-using briraTix.Dalnodex.ControllerInterface;
 using briraTix.Dalnodex.Events;
 using briraTix.Dalnodex.Utilities;
 using briraTix.Dalnodex.Utilities.Annotations;
 using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Models;
-using briraTix.Dalnodex.Localization;
 
 namespace briraTix.Dalnodex.Internal
 {

@@ -81,10 +81,12 @@ namespace briraTix.Dalnodex.Internal
 
         void IEventListener<OnRequestOpenTab>.HandleEvent(OnRequestOpenTab message)
         {
-            // The last requested song is set before loading, so the playback controller already
-            // holds it while LoadSong runs.
-            SetLastRequestedSong(message.Song);
-            OpenTab(message.Song);
+            // A library entry sends only its TabId, the song's server GUID, so the song is read from
+            // the local database. The last requested song is set before loading, so the playback
+            // controller already holds it while LoadSong runs.
+            UserSong song = message.Song ?? DataManager.Instance.GetLocalUserSong(this.loginController.CurrentUserProfile, DataManager.Instance.GetLocalSongInfo(message.TabId));
+            SetLastRequestedSong(song);
+            OpenTab(song);
         }
 
         void IEventListener<OnAppHomeButtonPause>.HandleEvent(OnAppHomeButtonPause message)
@@ -151,7 +153,7 @@ namespace briraTix.Dalnodex.Internal
         {
             if (this.loginController.UserLoggedIn())
             {
-                if (message.SongSearchType == OnRequestSongs.SearchType.PopularSongOnly)
+                if (message.SongSearchType == OnRequestSongs.SearchType.Popular)
                     this.searchController.SearchForPopularUserSongs(this.loginController.CurrentUserProfile);
                 else if (message.SongSearchType == OnRequestSongs.SearchType.RecentlyAdded)
                     this.searchController.SearchForRecentlyAddedUserSongs(this.loginController.CurrentUserProfile);
@@ -407,7 +409,7 @@ namespace briraTix.Dalnodex.Internal
         {
             // Only plain email sign-ups are handled here. Data supplied through a social network
             // is not acted on by this handler.
-            if (message.WhichSocialNetwork == SocialNetwork.None)
+            if (message.WhichSocialNetwork == briraTix.Login.SocialNetwork.NONE)
             {
                 this.loginController.CreateNewEmailUser(message.Email, message.FirstName, message.LastName, message.Password);
                 this.analyticsController.StartLogin();

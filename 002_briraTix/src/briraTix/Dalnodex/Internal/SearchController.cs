@@ -6,8 +6,7 @@ using briraTix.Dalnodex.DataAccess;
 using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Models;
 using briraTix.Dalnodex.Enum;
-using briraTix.Dalnodex.Features.Subscription;
-using briraTix.Dalnodex.Enum.Search;
+using static briraTix.Dalnodex.Enum.Search;
 using briraTix.Dalnodex.Ui;
 using briraTix.Dalnodex.Utilities;
 using UnityEngine;
@@ -47,7 +46,7 @@ namespace briraTix.Dalnodex.Internal
         {
             DataManager.Instance.GetMidiURL(p_userProfile, p_userSong, (Error, URL, transactionTime) => {
 
-                if (Error == DisplayableMessage.IS_SUCCESSFULL)
+                if (Error == DisplayableMessage.None)
                 {
                     // The file is downloaded only when no local path is stored or the stored file
                     // is gone. Otherwise the cached path is reused and no network download
@@ -67,7 +66,7 @@ namespace briraTix.Dalnodex.Internal
                             // stays up here, and the completion callback is left to hide it, as
                             // RequestTabFromServer does.
                             Blocker.Instance.Show(null, null);
-                            if (downloadMIDIsuccess == DisplayableMessage.IS_SUCCESSFULL)
+                            if (downloadMIDIsuccess == DisplayableMessage.None)
                             {
                                 // The stored LocalFilePath is the encrypted path, never the
                                 // decrypted one.
@@ -166,9 +165,9 @@ namespace briraTix.Dalnodex.Internal
 
                 foreach (KeyValuePair<WorldSearchSubCategories, List<UserSong>> WorldSong in p_responseDictionary)
                 {
-                    // Only the Songs subcategory counts as existing songs. Other subcategories and
+                    // Only the SongName subcategory counts as existing songs. Other subcategories and
                     // the albums list are dropped.
-                    if (WorldSong.Key == WorldSearchSubCategories.Songs)
+                    if (WorldSong.Key == WorldSearchSubCategories.SongName)
                     {
                         p_existingSongs.AddRange(WorldSong.Value);
                     }

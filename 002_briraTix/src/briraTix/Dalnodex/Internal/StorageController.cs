@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Ongaku.Data;
-using briraTix.Dalnodex.Enum.Search;
+using static briraTix.Dalnodex.Enum.Search;
 using briraTix.Dalnodex.Utilities.Annotations;
 using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.DataAccess;
@@ -10,7 +10,6 @@ using briraTix.Dalnodex.Models.Dummie;
 using briraTix.Dalnodex.Ui;
 using briraTix.Dalnodex.Utilities;
 using briraTix.Dalnodex.Enum;
-using briraTix.Dalnodex.Extensions;
 
 namespace briraTix.Dalnodex.Internal
 {

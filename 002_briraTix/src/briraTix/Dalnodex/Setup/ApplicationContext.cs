@@ -78,6 +78,7 @@ namespace briraTix.Dalnodex.Setup
             this.AddEvent<OnRequestLocalStoredSongs>();
             this.AddEvent<OnRequestLegalTextId>();
             this.AddEvent<OnSendLegalText>();
+            this.AddEvent<OnUserImageDownloaded>();
             this.AddEvent<OnRequestSyncData>();
             this.AddEvent<OnVersionUpdateAvailable>();
             this.AddEvent<OnUserLoginSuccessOpenMainPanel>();

@@ -41,7 +41,7 @@ namespace briraTix.Dalnodex.Ui {
 		/// ignored here.
 		/// </summary>
 		public void NewUserRequest(OnNewUserRequest message) {
-			if (message.WhichSocialNetwork != SocialNetworkType.None) {
+			if (message.WhichSocialNetwork != briraTix.Login.SocialNetwork.NONE) {
 				registerPage.OnCreatedNewFacebookUser(message);
 			}
 		}

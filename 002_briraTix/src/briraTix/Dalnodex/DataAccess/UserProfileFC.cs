@@ -72,7 +72,7 @@ namespace briraTix.Dalnodex.DataAccess
         }
         
         /// <summary>
-        /// Succeeds only when offline and the local profile's activeFlag is nonzero. Because of the
+        /// Succeeds only when offline and a local profile exists whose activeFlag is nonzero. Because of the
         /// short-circuit, activeFlag is read only when offline. When reached from the online path,
         /// this fails unless the connection dropped in between.
         /// </summary>
@@ -81,7 +81,7 @@ namespace briraTix.Dalnodex.DataAccess
             
             var localUserProfile = DataManager.Instance.GetLocallyRegisteredUserProfile(p_email);
 
-            if (!DataManager.Instance.IsInternetConnected && (localUserProfile.activeFlag != 0))
+            if (!DataManager.Instance.IsInternetConnected && localUserProfile != null && (localUserProfile.activeFlag != 0))
             {
                 if (p_callbackSuccessFinish != null)
                 {

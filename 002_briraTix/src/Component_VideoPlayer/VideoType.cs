@@ -1,0 +1,11 @@
+namespace Component_VideoPlayer
+{
+    /// <summary>
+    /// Where a video is hosted.
+    /// </summary>
+    public enum VideoType
+    {
+        YOUTUBE,
+        SERVER
+    }
+}

@@ -41,6 +41,7 @@ namespace Component_MnkPlayer.Tests
             PlaybackEvents.Event -= this.Record;
             Runtime.Reset();
             Environment.SetEnvironmentVariable("UNITY_AUDIO_OUT", null);
+            Directory.Delete(this.root, true);
         }
 
         [Fact]

@@ -127,7 +127,7 @@ namespace UnityEngine.Networking
 
     public class DownloadHandler
     {
-        internal byte[] data;
+        public byte[] data { get; internal set; }
 
         public string text
         {

@@ -5,7 +5,6 @@ using briraTix.Dalnodex.Models;
 using briraTix.Dalnodex.Ui;
 using System.Linq;
 using System.Text.RegularExpressions;
-using briraTix.Dalnodex.Extensions;
 
 public static class DisplayObjectCreator
 {
@@ -31,7 +30,7 @@ public static class DisplayObjectCreator
 				// Songs marked ShouldDisplayLarge use the XL prefab, so their height and width
 				// differ from normal song entries.
 				bool isMala = ((SongInfo)displayData).ShouldDisplayLarge;
-				return PoolManager.instance.GetPrefab((isMala) ? PoolManager.PoolType.SONG_INFO_XL_DISPLAY : PoolManager.PoolType.SONG_INFO_DISPLAY).GetComponent<DisplayObject>();
+				return PoolManager.instance.GetPrefab((isMala) ? PoolManager.PoolType.SONG_INFO_DISPLAY_LARGE : PoolManager.PoolType.SONG_INFO_DISPLAY).GetComponent<DisplayObject>();
 			case DisplayObjectType.SHOW_MORE_OR_LESS_BUTTON:
 				return PoolManager.instance.GetPrefab(PoolManager.PoolType.SHOW_MORE_OR_LESS_BUTTON).GetComponent<DisplayObject>();
 			case DisplayObjectType.SONG_REQUEST:

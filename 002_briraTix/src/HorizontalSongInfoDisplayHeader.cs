@@ -8,8 +8,8 @@ public class HorizontalSongInfoDisplayHeader : HorizontalDisplayHeader
 		// therefore runs after the object is returned.
 		PoolManager.PoolType pool = ((HeaderDisplayGroup)Data.ObjectData).DisplaySizeType ==
 		                            HeaderDisplayGroup.SizeType.LARGE
-			? PoolManager.PoolType.HORIZONTAL_SONG_INFO_DISPLAY_HEADER_LARGE
-			: PoolManager.PoolType.HORIZONTAL_SONG_INFO_DISPLAY_HEADER;
+			? PoolManager.PoolType.HORIZONTAL_HEADER_DISPLAY_LARGE
+			: PoolManager.PoolType.HORIZONTAL_HEADER_DISPLAY;
 
 		PoolManager.instance.Recycle(pool, gameObject);
 		ClearData();

@@ -1,12 +1,7 @@
-using briraTix.PhysicalStorage;
-using briraTix.Web;
-using PlayerData = briraTix.Dalnodex.Utilities.PlayerData;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
-using briraTix.Ui;
 using Image = UnityEngine.UI.Image;
-using briraTix.Helpers;
 using briraTix.Dalnodex.Ui;
 
 /// <summary>

@@ -4,7 +4,7 @@ using briraTix.Dalnodex.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 using JetBrains.Annotations;
-using briraTix.Dalnodex.Enum.CreationOptionsMasked;
+using static briraTix.Dalnodex.Enum.CreationOptionsMasked;
 using briraTix.Dalnodex.Ui;
 
 public class SongRequestDisplay : DisplayObject

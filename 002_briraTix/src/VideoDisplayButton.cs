@@ -1,4 +1,3 @@
-using briraTix.Helpers;
 using briraTix.Dalnodex.Ui;
 using briraTix.Dalnodex.Utilities;
 using UnityEngine;

@@ -8,7 +8,6 @@ using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Models;
 using briraTix.Dalnodex.Utilities;
 using UnityEngine;
-using Utilities = briraTix.Dalnodex.Utilities.Utilities;
 
 namespace briraTix.Dalnodex.Ui
 {
@@ -72,9 +71,9 @@ namespace briraTix.Dalnodex.Ui
                         // We get the region to know if we should use U.S or European tabs
                         if (DataManager.Instance.VerifyInternetConnection())
                         {
-                            Debug.Log(" #### GET VERSION NUMBER " + Utilities.GetVersionNumber());
+                            Debug.Log(" #### GET VERSION NUMBER " + Utilities.Utilities.GetVersionNumber());
                             DataManager.Instance.IsAboveMinimumRunningVersion(
-                                Utilities.GetVersionNumber(),
+                                Utilities.Utilities.GetVersionNumber(),
                                 p_isValid =>
                                 {
                                     if (p_isValid)

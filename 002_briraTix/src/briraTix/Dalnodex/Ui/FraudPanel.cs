@@ -92,7 +92,7 @@ namespace briraTix.Dalnodex.Ui
         {
             if(isHiding)
             {
-                MonoBehaviourSingleton<GuiManager>.Instance.ActivatePanel(false, PanelType.ModalPanel);
+                MonoBehaviourSingleton<GuiManager>.Instance.ActivatePanel(false, Type);
                 isHiding = false;
                 TriggerCallback();
             }

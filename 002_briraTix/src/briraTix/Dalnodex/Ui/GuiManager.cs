@@ -11,7 +11,6 @@ using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Utilities;
 using briraTix.Dalnodex.Models;
-using briraTix.Dalnodex.Monetization;
 using briraTix.Dalnodex.Environment;
 using briraTix.Dalnodex.DataAccess;
 

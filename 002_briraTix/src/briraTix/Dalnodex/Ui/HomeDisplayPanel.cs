@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using briraTix.Dalnodex.DataAccess;
 using briraTix.Dalnodex.Enum;
-using briraTix.Dalnodex.Enum.Search;
+using static briraTix.Dalnodex.Enum.Search;
 using briraTix.Dalnodex.Events;
 using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Models;
@@ -118,8 +118,8 @@ namespace briraTix.Dalnodex.Ui
                     // The Albums group on Home shows small covers; the full list, AllAlbums, shows
                     // large ones.
                     album.DisplayType = groupID == Albums
-                        ? AlbumInfo.AlbumDisplayType.Small
-                        : AlbumInfo.AlbumDisplayType.Large;
+                        ? AlbumInfo.AlbumDisplayType.COVER
+                        : AlbumInfo.AlbumDisplayType.BUTTON;
                 });
                 // The Home Albums section is hidden when either request returns no albums or
                 // fails.
@@ -155,7 +155,7 @@ namespace briraTix.Dalnodex.Ui
                         {
                             // On failure the group goes back to NOT_STARTED so the request can be
                             // retried; the group is looked up by the search type's name.
-                            GetGroupByID(message.SearchType.ToString()).DownloadState = DownloadState.NOT_STARTED;
+                            GetGroupByID(message.SearchType.ToString()).DownloadState = DownloadState.NOT_DOWNLOADING;
                         }
 
                         break;
@@ -186,7 +186,7 @@ namespace briraTix.Dalnodex.Ui
                         }
                         else
                         {
-                            GetGroupByID(message.SearchType.ToString()).DownloadState = DownloadState.NOT_STARTED;
+                            GetGroupByID(message.SearchType.ToString()).DownloadState = DownloadState.NOT_DOWNLOADING;
                         }
 
                         break;
@@ -198,7 +198,7 @@ namespace briraTix.Dalnodex.Ui
                         }
                         else
                         {
-                            GetGroupByID(message.SearchType.ToString()).DownloadState = DownloadState.NOT_STARTED;
+                            GetGroupByID(message.SearchType.ToString()).DownloadState = DownloadState.NOT_DOWNLOADING;
                         }
 
                         break;
@@ -217,7 +217,7 @@ namespace briraTix.Dalnodex.Ui
                         // requests the songs again.
                         if (listOfUserSongs.Count <= 0)
                         {
-                            GetGroupByID(message.SearchedGenre).DownloadState = DownloadState.NOT_STARTED;
+                            GetGroupByID(message.SearchedGenre).DownloadState = DownloadState.NOT_DOWNLOADING;
                         }
 
                         break;
@@ -256,7 +256,7 @@ namespace briraTix.Dalnodex.Ui
 
                         if (listOfSongInfos.Count <= 0)
                         {
-                            GetGroupByID(message.SearchedGenre).DownloadState = DownloadState.NOT_STARTED;
+                            GetGroupByID(message.SearchedGenre).DownloadState = DownloadState.NOT_DOWNLOADING;
                         }
 
                         break;

@@ -1,19 +1,12 @@
-using briraTix.Json;
 using briraTix.Dalnodex.Consts;
 using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Events;
 using briraTix.Dalnodex.Events.Models;
-using briraTix.Dalnodex.Managers;
 using briraTix.Dalnodex.Models;
-using briraTix.Dalnodex.Services;
 using briraTix.Dalnodex.Utilities;
-using briraTix.Dalnodex.Ui.Widgets.Modals;
-using briraTix.Dalnodex.Widgets;
-using briraTix.MnkPlayer;
 using UnityEngine;
 using UnityEngine.UI;
 using briraTix.Dalnodex.Ui;
-using UnityEngine.Video;
 using UnityEngine.Networking;
 
 namespace briraTix.Dalnodex.Ui {

@@ -43,7 +43,7 @@ namespace briraTix.Dalnodex.Ui
 			{
 				var languageName = this.dictOfSelectedUserLanguages.Keys.ElementAt(i);
 				var buttonState = GetCurrentStateForButtonLanguage(languageName);
-				var languageButtonObject = briraTix.Dalnodex.PoolManager.instance.Spawn(briraTix.Dalnodex.PoolManager.PoolType.LANGUAGE_BUTTON);
+				var languageButtonObject = PoolManager.instance.Spawn(PoolManager.PoolType.LANGUAGE_BUTTON);
 				languageButtonObject.GetComponent<UnityEngine.RectTransform>().localScale = new UnityEngine.Vector3(1f, 1f, 1f);
 				languageButtonObject.GetComponent<UnityEngine.RectTransform>().localPosition = UnityEngine.Vector3.zero;
 

@@ -1,5 +1,3 @@
-using briraTix.Dalnodex.Managers;
-using briraTix.Dalnodex.Services;
 using briraTix.Dalnodex.Utilities;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,13 +1,9 @@
 using UnityEngine;
-using briraTix.Dalnodex.Services;
-using briraTix.Dalnodex.Json;
 using briraTix.Dalnodex.Consts;
 using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Utilities;
 using briraTix.Dalnodex.Events;
 using UnityEngine.UI;
-using briraTix.Dalnodex.Managers;
-using briraTix.Dalnodex.Widgets;
 
 namespace briraTix.Dalnodex.Ui {
     public class LegalPanel : BasePanel, EscapePossibleInterface, InternetConnectionPanelInterface {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using briraTix.Dalnodex.Enum;
-using briraTix.Dalnodex.Enum.Search;
+using static briraTix.Dalnodex.Enum.Search;
 using briraTix.Dalnodex.Events;
 using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Models;
@@ -79,7 +79,7 @@ namespace briraTix.Dalnodex.Ui
             // recreated below.
             ClearAllClassesToRedownload();
 
-            CreateGroupWithHeader(Lessons, "Your Classes", 0, HeaderDisplayGroup.AxisType.VERTICAL).DownloadState = DownloadState.COMPLETED;
+            CreateGroupWithHeader(Lessons, "Your Classes", 0, HeaderDisplayGroup.AxisType.VERTICAL).DownloadState = DownloadState.DOWNLOADED;
 
             downloadedClasses = true;
             if (message.DictOfDisplayDatas.ContainsKey(DisplayObjectType.CLASS_INFO) && message.classInfo!=null)
@@ -93,7 +93,7 @@ namespace briraTix.Dalnodex.Ui
 
                 classInfoList.ForEach((ClassInfo classInfo) =>
                 {
-                    CreateClassGroup(Lessons, classInfo).DownloadState = DownloadState.COMPLETED;
+                    CreateClassGroup(Lessons, classInfo).DownloadState = DownloadState.DOWNLOADED;
                     // Group IDs are built by plain string concatenation of title and ID. Child
                     // group IDs extend their parent's ID the same way.
                     var tittleClassGroupID = classInfo.title + classInfo.serverID;
@@ -110,7 +110,7 @@ namespace briraTix.Dalnodex.Ui
                         //Adds introduction video on top
                         videoGroupForClass.ListOfDisplayDatas.Insert(0, new VideoData { url = classInfo.videoURL, tittle = "Introduction", description = classInfo.title, videoType = classInfo.videoType });
                         videoGroupForClass.HeaderTittle = "";
-                        videoGroupForClass.DownloadState = DownloadState.COMPLETED;
+                        videoGroupForClass.DownloadState = DownloadState.DOWNLOADED;
                     }
 
                     //Creates group for unit
@@ -125,7 +125,7 @@ namespace briraTix.Dalnodex.Ui
                         var unitGroup = CreateGroupWithHeader(tittleClassGroupID, unitGroupID, indexGroup);
                         unitGroup.HeaderTittle = unitInfo.Title;
                         unitGroup.ListOfDisplayDatas = topicInfoList.Cast<IDisplayData>().ToList();//Creates all the topics inside that unit
-                        unitGroup.DownloadState = DownloadState.COMPLETED;
+                        unitGroup.DownloadState = DownloadState.DOWNLOADED;
 
                         //If it has video, then create the group with the introduction video
                         if (!string.IsNullOrEmpty(unitInfo.videoURL))
@@ -148,7 +148,7 @@ namespace briraTix.Dalnodex.Ui
                             // Online, the topic stays NOT_STARTED until matching songs arrive in
                             // HandleFinishedDownloadingSongs. Offline, the block below fills it
                             // and marks it completed.
-                            lessonTopicGroupButton.DownloadState = DownloadState.NOT_STARTED;
+                            lessonTopicGroupButton.DownloadState = DownloadState.NOT_DOWNLOADING;
                             lessonTopicGroupButton.SkipToParentGroup = true;
                             // Dictionary.Add throws on a duplicate key. This only works because
                             // ClearAllClassesToRedownload empties dictOfGroups before each
@@ -179,7 +179,7 @@ namespace briraTix.Dalnodex.Ui
                                     lesson.userLessonSong.feedback = lesson.feedback;
                                     GetGroupByID(topicGroupID).AddNewObjectsDataInList(new List<IDisplayData>() { lesson.userLessonSong });
                                 }
-                                GetGroupByID(topicGroupID).DownloadState = DownloadState.COMPLETED;
+                                GetGroupByID(topicGroupID).DownloadState = DownloadState.DOWNLOADED;
                             }
                         }
                     }
@@ -221,7 +221,7 @@ namespace briraTix.Dalnodex.Ui
                     }
                     // Every topic group is marked completed once any song is processed, even a
                     // topic that received no match.
-                    pair.Key.DownloadState = DownloadState.COMPLETED;
+                    pair.Key.DownloadState = DownloadState.DOWNLOADED;
                 }
             });
         }
@@ -233,7 +233,7 @@ namespace briraTix.Dalnodex.Ui
             {
                 groupOfProducer.HeaderTittle = producer.GetFullName();
                 groupOfProducer.ListOfDisplayDatas = new List<IDisplayData>() { producer };
-                groupOfProducer.DownloadState = DownloadState.COMPLETED;
+                groupOfProducer.DownloadState = DownloadState.DOWNLOADED;
                 if (classesList != null && classesList.Count > 0)
                 {
                     foreach (var classInfo in classesList)
@@ -247,7 +247,7 @@ namespace briraTix.Dalnodex.Ui
                 groupOfClasses.HeaderTittle = "Classes";
                 // classesList is read here even when it is null or empty.
                 groupOfClasses.ListOfDisplayDatas = classesList.Cast<IDisplayData>().ToList();
-                groupOfClasses.DownloadState = DownloadState.COMPLETED;
+                groupOfClasses.DownloadState = DownloadState.DOWNLOADED;
 
                 // Producer data arrives asynchronously, so the list is reloaded to show the new
                 // header and classes.
@@ -261,7 +261,7 @@ namespace briraTix.Dalnodex.Ui
             {
                 // Every group's mask is switched between the online and the locked appearance to
                 // follow connectivity.
-                groupData.MaskOptions = internetIsUp ? CreationOptionsMasked.CreationOptionsMaskedEnum.ArrowsandStars : CreationOptionsMasked.CreationOptionsMaskedEnum.Locked;
+                groupData.MaskOptions = internetIsUp ? CreationOptionsMasked.CreationOptionsMaskedEnum.LessonSong : CreationOptionsMasked.CreationOptionsMaskedEnum.SongOffline;
             });
 
             // A class title group is left for its parent when connectivity changes, because the

@@ -1,15 +1,11 @@
-using Dalnodex.Stage.UI;
-using NSqlite;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using briraTix.Dalnodex.Enum;
-using briraTix.Dalnodex.Enum.Search;
+using static briraTix.Dalnodex.Enum.Search;
 using briraTix.Dalnodex.Events;
 using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Models;
-using briraTix.Dalnodex.Models.UI;
-using briraTix.Dalnodex.Storage;
 using briraTix.Dalnodex.Utilities;
 using UnityEngine;
 
@@ -122,9 +118,9 @@ namespace briraTix.Dalnodex.Ui
         private void InitializeStoredGroup()
         {
             // The only group shown offline, with a visible header and an empty-state text.
-            HeaderDisplayGroup storedTabGroup = CreateGroupWithHeader(Library, StoredSongs, headerGroupSize: 1,
-                axisType: HeaderDisplayGroup.AxisType.VERTICAL, callback: null, pageSize: 0, hideHeader: false,
-                showMore: true, seeMoreTextOverride: "See More Songs");
+            HeaderDisplayGroup storedTabGroup = CreateGroupWithHeader(Library, StoredSongs, 1,
+                HeaderDisplayGroup.AxisType.VERTICAL, null, 0, false,
+                true, "See More Songs");
             storedTabGroup.DisplayGroupInternetMode = DisplayGroupInternetMode.OFFLINE;
             storedTabGroup.TextDisplayedWhenEmpty = "No stored songs yet";
             storedTabGroup.HeaderTittle = StoredSongs;
@@ -224,7 +220,7 @@ namespace briraTix.Dalnodex.Ui
                 listOfDisplayGroups.ForEach(delegate (DisplayGroup groupData)
                 {
                     // Offline, the download option is masked on every group.
-                    groupData.MaskOptions = GuiManager.Instance.IsInternetUp ? CreationOptionsMasked.CreationOptionsMaskedEnum.NONE : CreationOptionsMasked.CreationOptionsMaskedEnum.DOWNLOAD;
+                    groupData.MaskOptions = GuiManager.Instance.IsInternetUp ? CreationOptionsMasked.CreationOptionsMaskedEnum.None : CreationOptionsMasked.CreationOptionsMaskedEnum.SongOffline;
                 });
             }
             // Doesnt work if we dont relaod the groups first.
@@ -268,7 +264,7 @@ namespace briraTix.Dalnodex.Ui
         {
             // The notice appears only after a completed load returned nothing, not while the group
             // is still loading.
-            if (p_groupId == currentGroupID && GetGroupByID(p_groupId).ListOfDisplayDatas.Count == 0 && GetGroupByID(p_groupId).DownloadState == DownloadState.COMPLETED)
+            if (p_groupId == currentGroupID && GetGroupByID(p_groupId).ListOfDisplayDatas.Count == 0 && GetGroupByID(p_groupId).DownloadState == DownloadState.DOWNLOADED)
             {
                 if (p_noObjectToReset != null)
                 {
@@ -312,7 +308,7 @@ namespace briraTix.Dalnodex.Ui
         {
             DisplayGroup groupData = GetGroupByID(groupID);
             groupData.ListOfDisplayDatas = new List<IDisplayData>();
-            groupData.DownloadState = DownloadState.NOT_STARTED;
+            groupData.DownloadState = DownloadState.NOT_DOWNLOADING;
             groupData.IsLoaded = false;
         }
         #endregion

@@ -1,16 +1,11 @@
 using UnityEngine;
-using briraTix.Dalnodex.Services;
 using briraTix.Dalnodex.Enum;
-using briraTix.Dalnodex.Managers;
 using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Events;
 using System.Collections;
-using briraTix.Dalnodex.Widgets.Modals;
 using UnityEngine.SceneManagement;
 using briraTix.Dalnodex.Utilities;
 using briraTix.Dalnodex.Ui;
-using briraTix.Dalnodex.Audio;
-using briraTix.Dalnodex.Miscellaneous;
 
 namespace briraTix.Dalnodex.Ui {
     /// <summary>

@@ -1,5 +1,3 @@
-using briraTix.Dalnodex.Managers;
-using briraTix.Dalnodex.Services;
 using briraTix.Dalnodex.Utilities;
 using UnityEngine;
 
@@ -67,8 +65,8 @@ namespace briraTix.Dalnodex.Ui {
         /// <summary>
         /// Turns all six shadow bars on or off together.
         /// </summary>
-        public void SetBarsActive(bool value) {
-            if (value) {
+        public void SetBarsActive(bool active) {
+            if (active) {
                 ShowBars();
             }
             else {

@@ -6,13 +6,12 @@ using JetBrains.Annotations;
 using briraTix.Dalnodex;
 using briraTix.Dalnodex.DataAccess;
 using briraTix.Dalnodex.Enum;
-using briraTix.Dalnodex.Enum.Search;
+using static briraTix.Dalnodex.Enum.Search;
 using briraTix.Dalnodex.Events;
 using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Models;
 using briraTix.Dalnodex.Utilities;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 using System.Runtime.CompilerServices;
 
@@ -98,7 +97,7 @@ namespace briraTix.Dalnodex.Ui
 			currentLayout.bottomLessonsPanel.SetActive(true);
 			for (int i = 0; i < componentsInChildren.Length; i++)
 			{
-				dictOfDisplayPanels.Add(componentsInChildren[i].PanelType, componentsInChildren[i]);
+				dictOfDisplayPanels.Add(componentsInChildren[i].MainPanelState, componentsInChildren[i]);
 				componentsInChildren[i].Setup(this);
 			}
 			dictOfDisplayPanels[MainPanelState.HomePage].OnEnteringGroup = HandleHomeEnterGroup;

@@ -46,8 +46,7 @@ namespace briraTix.Dalnodex.Ui
 		{
 			// The callback receives yes or no plus the tick state, before this closes.
 			onSelectionAction?.Invoke(pressed, isCheckBoxMarked);
-			// Closes through the ModalYesNoPanel slot, so this must be registered under that type.
-			GuiManager.Instance.ActivatePanel(TorF: false, PanelType.ModalYesNoPanel);
+			GuiManager.Instance.ActivatePanel(activate: false, Type);
 		}
 
 		public void Setup(string title, string body, string checkboxText, string noText, string yesText, Action<bool, bool> onSelectionActionCallback)

@@ -33,7 +33,7 @@ namespace briraTix.Dalnodex.Ui
 			if (panel != null)
 			{
 				panel.Setup(title, body, callback);
-				GuiManager.Instance.ActivatePanel(TorF: true, PanelType.ModalPanel);
+				GuiManager.Instance.ActivatePanel(activate: true, PanelType.ModalPanel);
 			}
 		}
 
@@ -96,7 +96,7 @@ namespace briraTix.Dalnodex.Ui
 		{
 			if (isHiding)
 			{
-				GuiManager.Instance.ActivatePanel(TorF: false, PanelType.ModalPanel);
+				GuiManager.Instance.ActivatePanel(activate: false, Type);
 				isHiding = false;
 				TriggerCallback();
 			}

@@ -1,4 +1,4 @@
-using SharedData.Localization;
+using briraTix.Login;
 using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Models;
 using briraTix.Dalnodex.Models.Dummie;
@@ -41,7 +41,7 @@ namespace briraTix.Dalnodex.Ui {
 		/// ignored here.
 		/// </summary>
 		public void NewUserRequest(OnNewUserRequest message) {
-			if (message.WhichSocialNetwork != SocialNetworkType.None) {
+			if (message.WhichSocialNetwork != SocialNetwork.NONE) {
 				registerPage.OnCreatedNewFacebookUser(message);
 			}
 		}

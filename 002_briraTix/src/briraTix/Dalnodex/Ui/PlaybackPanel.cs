@@ -1,7 +1,6 @@
 using System.Collections;
 using Component_MnkPlayer;
 using Component_SongPlayer;
-using Crosstales.FB;
 using briraTix.Dalnodex.DataAccess;
 using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Events;
@@ -11,7 +10,6 @@ using briraTix.Dalnodex.DalnodexAnalytics;
 using briraTix.Dalnodex.Models;
 using briraTix.Dalnodex.Models.Dummie;
 using briraTix.Dalnodex.Setup;
-using briraTix.Dalnodex.Network;
 using briraTix.Dalnodex.Utilities;
 using UnityEngine;
 using UnityEngine.UI;

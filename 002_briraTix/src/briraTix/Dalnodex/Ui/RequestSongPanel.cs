@@ -12,7 +12,6 @@ using UserSong = briraTix.Dalnodex.Models.UserSong;
 using System.Text.RegularExpressions;
 using System.Linq;
 using System;
-using briraTix.Dalnodex.NotificationSystem.Local;
 
 namespace briraTix.Dalnodex.Ui
 {
@@ -340,7 +339,7 @@ namespace briraTix.Dalnodex.Ui
                 this.GetGroupByID(ExistingSongs).ListOfDisplayDatas.Clear();
             }
 
-            this.GetGroupByID(ExistingSongs).DownloadState = DownloadState.COMPLETED;
+            this.GetGroupByID(ExistingSongs).DownloadState = DownloadState.DOWNLOADED;
 
             if (this.isDisplaying)
             {
@@ -365,7 +364,7 @@ namespace briraTix.Dalnodex.Ui
                 this.GetGroupByID(SimilarExistingRequests).Enabled = false;
             }
 
-            this.GetGroupByID(SimilarExistingRequests).DownloadState = DownloadState.COMPLETED;
+            this.GetGroupByID(SimilarExistingRequests).DownloadState = DownloadState.DOWNLOADED;
 
             if (this.isDisplaying)
             {
@@ -505,9 +504,9 @@ namespace briraTix.Dalnodex.Ui
         void DisableAllGroups()
         {
             this.GetGroupByID(ExistingSongs).ListOfDisplayDatas.Clear();
-            this.GetGroupByID(ExistingSongs).DownloadState = DownloadState.NOT_STARTED;
+            this.GetGroupByID(ExistingSongs).DownloadState = DownloadState.NOT_DOWNLOADING;
             this.GetGroupByID(SimilarExistingRequests).ListOfDisplayDatas.Clear();
-            this.GetGroupByID(SimilarExistingRequests).DownloadState = DownloadState.NOT_STARTED;
+            this.GetGroupByID(SimilarExistingRequests).DownloadState = DownloadState.NOT_DOWNLOADING;
             this.GetGroupByID(NewRequest).Enabled = false;
 
             this.GetGroupByID(ExistingSongs).Enabled = false;

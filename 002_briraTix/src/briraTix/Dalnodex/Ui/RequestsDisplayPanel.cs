@@ -2,10 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using briraTix.Dalnodex.Enum;
-using briraTix.Dalnodex.Enum.Search;
+using static briraTix.Dalnodex.Enum.Search;
 using briraTix.Dalnodex.Events;
 using briraTix.Dalnodex.Events.Models;
-using briraTix.Dalnodex.Handlers;
 using briraTix.Dalnodex.Models;
 using briraTix.Dalnodex.Utilities;
 using UnityEngine;
@@ -64,7 +63,7 @@ namespace briraTix.Dalnodex.Ui
             CreateGroupWithHeader(Requests, UserRequests, 2, HeaderDisplayGroup.AxisType.VERTICAL, new Action<Action<bool>>((callback) =>
             {
                 EventBus.Instance.PostEvent(new OnRequestUserRequests());
-            }), 0, enableSwipe: false, enableDisplayDetail: true, "See More Songs").MaskOptions = CreationOptionsMasked.CreationOptionsMaskedEnum.SongRequestDisplayAgeDays;
+            }), 0, false, true, "See More Songs").MaskOptions = CreationOptionsMasked.CreationOptionsMaskedEnum.SongRequestDisplayAgeDays;
 
 
         }
@@ -209,7 +208,7 @@ namespace briraTix.Dalnodex.Ui
         private void ClearCacheToDownloadUpdatedRequests()
         {
             GetGroupByID(UserRequests).ListOfDisplayDatas = new List<IDisplayData>();
-            GetGroupByID(UserRequests).DownloadState = DownloadState.NOT_STARTED;
+            GetGroupByID(UserRequests).DownloadState = DownloadState.NOT_DOWNLOADING;
         }
 
         public void ButtonOpenNewSongRequest()

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using E = briraTix.Dalnodex.Events;
 using EM = briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Models;
-using briraTix.Dalnodex.Enum.Search;
+using static briraTix.Dalnodex.Enum.Search;
 using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Utilities;
 using UnityEngine.EventSystems;
@@ -112,7 +112,7 @@ namespace briraTix.Dalnodex.Ui
                                                                "See More Songs");
                 // Groups are filled from search results, not downloaded, so they start COMPLETED
                 // and stay hidden until a result set gives them data.
-                headerDisplayGroup.DownloadState = DownloadState.COMPLETED;
+                headerDisplayGroup.DownloadState = DownloadState.DOWNLOADED;
                 headerDisplayGroup.Enabled = false;
 
                 switch ((WorldSearchSubCategories)System.Enum.GetValues(typeof(WorldSearchSubCategories)).GetValue(i))
@@ -142,7 +142,7 @@ namespace briraTix.Dalnodex.Ui
                                                                false,
                                                                true,
                                                                "See More Songs");
-            albumsDisplayGroup.DownloadState = DownloadState.COMPLETED;
+            albumsDisplayGroup.DownloadState = DownloadState.DOWNLOADED;
             albumsDisplayGroup.Enabled = false;
         }
 

@@ -8,10 +8,8 @@ using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Events;
 using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Utilities;
-using Briratix.Ongaku.Models;
 using UnityEngine;
 using UnityEngine.UI;
-using Utilities = briraTix.Dalnodex.Utilities.Utilities;
 
 namespace briraTix.Dalnodex.Ui
 {
@@ -217,8 +215,8 @@ namespace briraTix.Dalnodex.Ui
 			weekEndDateText.text = userWeeksList[weekIndex].WeekEndDate.ToString("MMM dd yyyy");
 			
 			// Zero or negative times show "0" instead of a formatted duration.
-			totalTimeText.text = userWeeksList[weekIndex].TotalTime > 0 ? Utilities.SplitTimeInHourAndMinute(userWeeksList[weekIndex].TotalTime) : "0";
-			previousBestText.text = userWeeksList[weekIndex].PreviousBestTime > 0 ? Utilities.SplitTimeInHourAndMinute(userWeeksList[weekIndex].PreviousBestTime) : "0";
+			totalTimeText.text = userWeeksList[weekIndex].TotalTime > 0 ? Utilities.Utilities.SplitTimeInHourAndMinute(userWeeksList[weekIndex].TotalTime) : "0";
+			previousBestText.text = userWeeksList[weekIndex].PreviousBestTime > 0 ? Utilities.Utilities.SplitTimeInHourAndMinute(userWeeksList[weekIndex].PreviousBestTime) : "0";
 			badge.SetActive(userWeeksList[weekIndex].Badge);
 			
 			weekInfo.InitializeWeekTable(userWeeksList[weekIndex]);

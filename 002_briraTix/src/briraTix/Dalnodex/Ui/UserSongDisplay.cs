@@ -1,5 +1,4 @@
 using System.IO;
-using Ongaku.DataLoader;
 using briraTix.Dalnodex.DataAccess;
 using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Models;

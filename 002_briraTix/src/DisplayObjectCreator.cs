@@ -250,7 +250,7 @@ public static class DisplayObjectCreator
 			|| displayType == DisplayObjectType.ALBUM_HOME)
 		{
 			// Albums are filtered by language only, never by search text.
-			if(!IsSongLanguageEnabled (((AlbumInfo)displayData).Language, languagesToDisplay)) return true;
+			if(!IsSongLanguageEnabled (((AlbumInfo)displayData).Language?.ToLower(), languagesToDisplay)) return true;
 		}
 		// Any other type is never filtered.
 		return false;

@@ -203,34 +203,21 @@ namespace briraTix.Dalnodex.Ui
             listOfDisplayGroups.ForEach(group => group.IsDisplaying = false);
 
             var listOfObjectDatas = new SmallList<DisplayObjectData>();
-            var groupsShown = new List<DisplayGroup>();
             DisplayGroup currentGroup = GetGroupByID(currentGroupID);
-            bool ownItemsAdded = currentGroup == null;
-            foreach (DisplayGroup group in listOfDisplayGroups.Where(group => group.Enabled && group.ParentIDs.Contains(currentGroupID)).OrderBy(group => group.MyOrderInDisplay).ToList())
-            {
-                if (!ownItemsAdded && group.MyOrderInDisplay == int.MaxValue)
-                {
-                    AddItemsOfGroup(listOfObjectDatas, currentGroup, false);
-                    ownItemsAdded = true;
-                }
-                AddGroupToDisplay(listOfObjectDatas, group);
-                groupsShown.Add(group);
-            }
-            if (!ownItemsAdded)
-            {
-                AddItemsOfGroup(listOfObjectDatas, currentGroup, false);
-            }
+            List<DisplayGroup> subGroups = listOfDisplayGroups.Where(group => group.Enabled && group.ParentIDs.Contains(currentGroupID)).OrderBy(group => group.MyOrderInDisplay).ToList();
+            subGroups.Where(group => group.MyOrderInDisplay < int.MaxValue).ToList().ForEach(group => AddGroupToDisplay(listOfObjectDatas, group));
             if (currentGroup != null)
             {
                 currentGroup.IsDisplaying = true;
-                groupsShown.Add(currentGroup);
+                AddItemsOfGroup(listOfObjectDatas, currentGroup, false);
             }
+            subGroups.Where(group => group.MyOrderInDisplay == int.MaxValue).ToList().ForEach(group => AddGroupToDisplay(listOfObjectDatas, group));
 
             bool samePage = displayedGroupID == currentGroupID;
             displayedGroupID = currentGroupID;
             mainPanel.DalnodexViewScroller.SetCurrentListOfData(listOfObjectDatas, DalnodexViewScrollerController.UpdateMode.LOAD, samePage);
             UpdateMenuPanelHeaderForCurrentGroupDisplay();
-            groupsShown.Where(group => group == currentGroup || group.ObjectRepresentationType == DisplayGroupRepresentationInParentType.HEADER)
+            listOfDisplayGroups.Where(group => group == currentGroup || (group.IsDisplaying && group.ObjectRepresentationType == DisplayGroupRepresentationInParentType.HEADER))
                 .ToList().ForEach(group => DownloadGroupDataById(group.ID, true));
         }
 
@@ -488,7 +475,7 @@ namespace briraTix.Dalnodex.Ui
 
         private void AddGroupToDisplay(SmallList<DisplayObjectData> listOfObjectDatas, DisplayGroup group)
         {
-            group.IsDisplaying = true;
+            group.IsDisplaying = group.DisplayCustomObject != null || group.ObjectRepresentationType != DisplayGroupRepresentationInParentType.HIDDEN;
             if (group.DisplayCustomObject != null)
             {
                 if (group.ParentRegion == DisplayRegionType.BODY)

@@ -186,7 +186,7 @@ namespace briraTix.Dalnodex.Ui
                         }
                         else
                         {
-                            GetGroupByID(message.SearchType.ToString()).DownloadState = DownloadState.NOT_DOWNLOADING;
+                            GetGroupByID(AllPopular).DownloadState = DownloadState.NOT_DOWNLOADING;
                         }
 
                         break;
@@ -198,7 +198,7 @@ namespace briraTix.Dalnodex.Ui
                         }
                         else
                         {
-                            GetGroupByID(message.SearchType.ToString()).DownloadState = DownloadState.NOT_DOWNLOADING;
+                            GetGroupByID(AllRecentlyAdded).DownloadState = DownloadState.NOT_DOWNLOADING;
                         }
 
                         break;

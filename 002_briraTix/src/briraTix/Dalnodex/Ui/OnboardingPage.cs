@@ -1,4 +1,3 @@
-using briraTix.Login;
 using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Models;
 using briraTix.Dalnodex.Models.Dummie;
@@ -41,7 +40,7 @@ namespace briraTix.Dalnodex.Ui {
 		/// ignored here.
 		/// </summary>
 		public void NewUserRequest(OnNewUserRequest message) {
-			if (message.WhichSocialNetwork != SocialNetwork.NONE) {
+			if (message.WhichSocialNetwork != briraTix.Login.SocialNetwork.NONE) {
 				registerPage.OnCreatedNewFacebookUser(message);
 			}
 		}

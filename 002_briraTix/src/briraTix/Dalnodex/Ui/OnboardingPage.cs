@@ -1,4 +1,3 @@
-using SharedData.Localization;
 using briraTix.Dalnodex.Events.Models;
 using briraTix.Dalnodex.Models;
 using briraTix.Dalnodex.Models.Dummie;

@@ -69,7 +69,7 @@ namespace UnityEngine
         public static void LoadScene(Action build)
         {
             List<GameObject> scene = BuildWith(Liveness.Pending, build);
-            SceneLoader.FillReferences(scene);
+            SceneLoader.FillReferences(scene, Liveness.Pending);
             foreach (GameObject root in scene.Where(g => g.transform.parent == null).ToList())
             {
                 Wake(root, Liveness.Live);
@@ -77,12 +77,19 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Builds an asset (a prefab): its objects never run and are only copied by Instantiate.
+        /// Builds an asset (a prefab): its still-null serialized references are filled as a scene's are; its
+        /// objects never run and are only copied by Instantiate.
         /// </summary>
         public static T BuildAsset<T>(Func<T> build)
         {
             T result = default(T);
             BuildWith(Liveness.Asset, () => result = build());
+            GameObject root = result as GameObject ?? (result as Component)?.gameObject;
+            if (root != null)
+            {
+                SceneLoader.FillReferences(root.SelfAndDescendants().ToList(), Liveness.Asset);
+            }
+
             return result;
         }
 

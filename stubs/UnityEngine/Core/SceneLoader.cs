@@ -1,5 +1,5 @@
-// Stand-in for Unity's scene deserializer: after the start has built a scene's objects, every serialized
-// reference still null is filled as the scene file would have it: the one scene object of that type if
+// Stand-in for Unity's scene deserializer: after the start has built a scene's (or a prefab's) objects, every
+// serialized reference still null is filled as the scene file would have it: the one scene object of that type if
 // there is one, else a new child object named after the field; a missing asset is a blank placeholder,
 // a [Serializable] class a new instance, a string empty and a list or array empty.
 using System;
@@ -14,7 +14,7 @@ namespace UnityEngine
     {
         private const int MaxDepth = 4;
 
-        internal static void FillReferences(List<GameObject> scene)
+        internal static void FillReferences(List<GameObject> scene, Runtime.Liveness liveness)
         {
             var queue = new Queue<(object, GameObject, int)>();
             foreach (Component c in scene.SelectMany(g => g.Components).Where(c => !(c is Transform)).ToList())
@@ -29,13 +29,13 @@ namespace UnityEngine
                 {
                     if (field.GetValue(target) == null || (field.GetValue(target) is Object o && o == null))
                     {
-                        field.SetValue(target, Make(field, owner, depth, scene, queue));
+                        field.SetValue(target, Make(field, owner, depth, scene, queue, liveness));
                     }
                 }
             }
         }
 
-        private static object Make(FieldInfo field, GameObject owner, int depth, List<GameObject> scene, Queue<(object, GameObject, int)> queue)
+        private static object Make(FieldInfo field, GameObject owner, int depth, List<GameObject> scene, Queue<(object, GameObject, int)> queue, Runtime.Liveness liveness)
         {
             Type type = field.FieldType;
             if (type == typeof(string))
@@ -69,9 +69,8 @@ namespace UnityEngine
                     }
                 }
 
-                var child = new GameObject(field.Name, Runtime.Liveness.Pending);
+                var child = new GameObject(field.Name, liveness);
                 child.transform.SetParent(owner.transform, false);
-                scene.Add(child);
                 if (type == typeof(GameObject))
                 {
                     return child;

@@ -151,7 +151,7 @@ namespace EnhancedUI.EnhancedScroller
         }
 
         /// <summary>
-        /// A recycled cell with the prefab's cellIdentifier, or a new copy of the prefab.
+        /// A recycled cell with the prefab's cellIdentifier, active again, or a new copy of the prefab.
         /// </summary>
         public EnhancedScrollerCellView GetCellView(EnhancedScrollerCellView cellPrefab)
         {
@@ -162,6 +162,7 @@ namespace EnhancedUI.EnhancedScroller
             }
 
             this.recycled.Remove(cell);
+            cell.gameObject.SetActive(true);
             return cell;
         }
 

@@ -22,8 +22,17 @@ namespace UnityEngine.UI
 
     public class Text : Graphic
     {
-        [field: SerializeField]
-        public virtual string text { get; set; } = string.Empty;
+        [SerializeField]
+        private string m_Text = string.Empty;
+
+        /// <summary>
+        /// Null is kept as empty text, as in Unity.
+        /// </summary>
+        public virtual string text
+        {
+            get { return this.m_Text; }
+            set { this.m_Text = value ?? string.Empty; }
+        }
     }
 
     public class Image : Graphic

@@ -1,6 +1,6 @@
 // Part of the stand-in for the app's backend API: the song catalogue (search, genres, languages,
-// albums, top downloaded, recently added), each user's library, favourites and play history, song
-// download links and packages (downloads counted) and the instrument files the player downloads.
+// albums and their tracks, top downloaded, recently added), each user's library, favourites and play
+// history, song download links and packages (downloads counted) and the instrument files the player downloads.
 using System;
 using System.IO;
 using System.Linq;
@@ -31,6 +31,8 @@ namespace Server
             app.MapGet("/languages/listAll", () => Ok(store.List("languages").DeepClone()));
             app.MapGet("/albums/getAll/{count:int?}", (int? count) =>
                 Ok(new JsonArray(store.List("albums").OrderByDescending(a => Str(a, "datAdded")).Take(count ?? int.MaxValue).Select(a => a.DeepClone()).ToArray())));
+            app.MapGet("/tracks/getByAlbum/{albumId}/{email}", (string albumId, string email) => ForUser(email, user =>
+                Ok(new JsonArray(songs.Where(s => Str(s, "albumId") == albumId).Select((s, i) => (JsonNode)new JsonObject { ["positionOrder"] = i + 1, ["songInfo"] = store.SongFor(user, s) }).ToArray()))));
             app.MapGet("/song/getSong/{email}/{songId}", (string email, string songId) => ForUser(email, user =>
             {
                 var song = store.Song(songId);

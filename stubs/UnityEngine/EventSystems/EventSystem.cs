@@ -33,9 +33,17 @@ namespace UnityEngine.EventSystems
             current = this;
         }
 
+        /// <summary>
+        /// An input field losing the selection stops being edited, as on its deselect event.
+        /// </summary>
         public void SetSelectedGameObject(GameObject selected)
         {
+            GameObject previous = this.currentSelectedGameObject;
             this.currentSelectedGameObject = selected;
+            if (previous != null && previous != selected)
+            {
+                previous.GetComponent<UI.InputField>()?.DeactivateInputField();
+            }
         }
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
+using UnityEngine;
 using Xunit;
 
 namespace Dalnodex.Tests
@@ -32,6 +33,22 @@ namespace Dalnodex.Tests
         public static string Unique(string prefix)
         {
             return prefix + Guid.NewGuid().ToString("N").Substring(0, 12);
+        }
+
+        /// <summary>
+        /// Starts a call and runs frames until its callback came, as the app's loop would.
+        /// </summary>
+        public static T Await<T>(Action<Action<T>> call)
+        {
+            T result = default(T);
+            bool done = false;
+            call(value =>
+            {
+                result = value;
+                done = true;
+            });
+            Assert.True(Runtime.RunUntil(() => done, 20), "no answer from the server");
+            return result;
         }
 
         public void Dispose()

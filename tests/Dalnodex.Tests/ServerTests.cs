@@ -23,25 +23,9 @@ namespace Dalnodex.Tests
             Runtime.Reset();
         }
 
-        /// <summary>
-        /// Starts a call and runs frames until its callback came, as the app's loop would.
-        /// </summary>
-        private static T Await<T>(Action<Action<T>> call)
-        {
-            T result = default(T);
-            bool done = false;
-            call(value =>
-            {
-                result = value;
-                done = true;
-            });
-            Assert.True(Runtime.RunUntil(() => done, 20), "no answer from the server");
-            return result;
-        }
-
         private static UserProfile LogIn(string email, string password)
         {
-            var (ok, profile) = Await<(bool, UserProfile)>(done => DataManager.Instance.LoginEmail(email, password, (success, p) => done((success, p))));
+            var (ok, profile) = AppFixture.Await<(bool, UserProfile)>(done => DataManager.Instance.LoginEmail(email, password, (success, p) => done((success, p))));
             Assert.True(ok);
             return profile;
         }
@@ -52,20 +36,20 @@ namespace Dalnodex.Tests
             string email = AppFixture.Unique("new") + "@mail.example";
             var newProfile = new UserProfile { Email = email, FirstName = "Nia", LastName = "Das", Password = "secret-1", Location = "IN", PreferredLanguage = "hindi" };
 
-            Assert.True(Await<bool>(done => UserProfileFC.Instance.Create(newProfile, done)));
-            Assert.False(Await<bool>(done => UserProfileFC.Instance.Create(newProfile, done)));
+            Assert.True(AppFixture.Await<bool>(done => UserProfileFC.Instance.Create(newProfile, done)));
+            Assert.False(AppFixture.Await<bool>(done => UserProfileFC.Instance.Create(newProfile, done)));
             Assert.NotNull(DataManager.Instance.GetLocallyRegisteredUserProfile(email));
 
             UserProfile profile = LogIn(email, "secret-1");
             Assert.Equal((email, "Nia", "Das"), (profile.Email, profile.FirstName, profile.LastName));
             Assert.False(string.IsNullOrEmpty(profile.ProfileGuid));
             Assert.Empty(profile.ListUserSubscription);
-            var (ok, none) = Await<(bool, UserProfile)>(done => DataManager.Instance.LoginEmail(email, "secret-2", (success, p) => done((success, p))));
+            var (ok, none) = AppFixture.Await<(bool, UserProfile)>(done => DataManager.Instance.LoginEmail(email, "secret-2", (success, p) => done((success, p))));
             Assert.False(ok);
             Assert.Null(none);
 
-            Assert.Equal(DisplayableMessage.ChangePasswordMissmatch, Await<DisplayableMessage>(done => DataManager.Instance.ChangePassword(profile, "secret-2", "secret-3", done)));
-            Assert.Equal(DisplayableMessage.PasswordChanged, Await<DisplayableMessage>(done => DataManager.Instance.ChangePassword(profile, "secret-1", "secret-3", done)));
+            Assert.Equal(DisplayableMessage.ChangePasswordMissmatch, AppFixture.Await<DisplayableMessage>(done => DataManager.Instance.ChangePassword(profile, "secret-2", "secret-3", done)));
+            Assert.Equal(DisplayableMessage.PasswordChanged, AppFixture.Await<DisplayableMessage>(done => DataManager.Instance.ChangePassword(profile, "secret-1", "secret-3", done)));
             Assert.Equal(email, LogIn(email, "secret-3").Email);
         }
 
@@ -74,7 +58,7 @@ namespace Dalnodex.Tests
         {
             UserProfile profile = LogIn(DemoEmail, "demo1234");
 
-            var (ok, library) = Await<(bool, List<UserSong>)>(done => UserSongFC.Instance.Get(profile, (success, songs) => done((success, songs))));
+            var (ok, library) = AppFixture.Await<(bool, List<UserSong>)>(done => UserSongFC.Instance.Get(profile, (success, songs) => done((success, songs))));
             Assert.True(ok);
             UserSong raga = library.Single(s => s.SongInfo.SongName == "Morning Raga");
             Assert.Equal((true, "Ravi Kumar", 2019), (raga.FavoriteFlag, raga.SongInfo.MusicDirector, raga.SongInfo.Year));
@@ -82,10 +66,10 @@ namespace Dalnodex.Tests
             Assert.False(library.Single(s => s.SongInfo.SongName == "City Lights").FavoriteFlag);
             Assert.All(library, s => Assert.Equal(profile.ProfileGuid, s.UserProfileGuid));
 
-            var (_, recent) = Await<(bool, List<UserSong>)>(done => DataManager.Instance.GetRecentlyAddedUserSongs(profile, (success, songs) => done((success, songs))));
+            var (_, recent) = AppFixture.Await<(bool, List<UserSong>)>(done => DataManager.Instance.GetRecentlyAddedUserSongs(profile, (success, songs) => done((success, songs))));
             Assert.Equal(6, recent.Count);
 
-            var found = Await<Dictionary<WorldSearchSubCategories, List<UserSong>>>(done => UserSongFC.Instance.CategorySearch(
+            var found = AppFixture.Await<Dictionary<WorldSearchSubCategories, List<UserSong>>>(done => UserSongFC.Instance.CategorySearch(
                 new Dictionary<string, object> { { "user", profile }, { "searchString", "raga" } }, null, (songs, albums) => done(songs)));
             Assert.Equal(new[] { "Evening Raga", "Morning Raga" }, found[WorldSearchSubCategories.SongName].Select(s => s.SongInfo.SongName).OrderBy(n => n));
         }
@@ -94,11 +78,11 @@ namespace Dalnodex.Tests
         public void SongIsDownloadedEncryptedAndItsPathKept()
         {
             UserProfile profile = LogIn(DemoEmail, "demo1234");
-            var (_, songs) = Await<(bool, List<UserSong>)>(done => DataManager.Instance.GetRecentlyAddedUserSongs(profile, (success, list) => done((success, list))));
+            var (_, songs) = AppFixture.Await<(bool, List<UserSong>)>(done => DataManager.Instance.GetRecentlyAddedUserSongs(profile, (success, list) => done((success, list))));
             UserSong song = songs.First(s => !s.SongInfo.IsPremium);
             song.LocalFilePath = null;
 
-            UserSong synced = Await<UserSong>(done => DataManager.Instance.SyncMnk(profile, song, done));
+            UserSong synced = AppFixture.Await<UserSong>(done => DataManager.Instance.SyncMnk(profile, song, done));
 
             Assert.Same(song, synced);
             Assert.StartsWith(Path.Combine(Application.persistentDataPath, "Songs"), synced.LocalFilePath);
@@ -116,7 +100,7 @@ namespace Dalnodex.Tests
             UserProfile profile = LogIn(DemoEmail, "demo1234");
             var premium = new UserSong { UserProfileGuid = profile.ProfileGuid, SongInfo = new SongInfo { ServerGUID = "3" } };
 
-            var (message, url) = Await<(DisplayableMessage, string)>(done => DataManager.Instance.GetMidiURL(profile, premium, (m, u, time) => done((m, u))));
+            var (message, url) = AppFixture.Await<(DisplayableMessage, string)>(done => DataManager.Instance.GetMidiURL(profile, premium, (m, u, time) => done((m, u))));
 
             Assert.Equal((DisplayableMessage.GetDownloadLinkFailure, null), (message, url));
         }

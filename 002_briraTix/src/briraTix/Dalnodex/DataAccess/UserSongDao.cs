@@ -94,9 +94,14 @@ namespace briraTix.Dalnodex.DataAccess
                 song.UserProfileGuid, song.SongInfo.ServerGUID, value));
         }
 
+        /// <summary>
+        /// A song saved without a file path keeps the path already stored for it.
+        /// </summary>
         private void AddSong(UserSong song)
         {
-            AddStatement("INSERT OR REPLACE INTO user_song (user_profile_guid, server_guid, favorite, transaction_date, local_file_path, is_completed) VALUES (@0, @1, @2, @3, @4, @5)",
+            AddStatement("INSERT INTO user_song (user_profile_guid, server_guid, favorite, transaction_date, local_file_path, is_completed) VALUES (@0, @1, @2, @3, @4, @5) "
+                + "ON CONFLICT (user_profile_guid, server_guid) DO UPDATE SET favorite = excluded.favorite, transaction_date = excluded.transaction_date, "
+                + "local_file_path = COALESCE(excluded.local_file_path, local_file_path), is_completed = excluded.is_completed",
                 song.UserProfileGuid, song.SongInfo.ServerGUID, song.FavoriteFlag, DateText(song.TransactionDate), song.LocalFilePath, song.isCompleted);
         }
 

@@ -547,7 +547,7 @@ namespace briraTix.Dalnodex.Internal
 
         public void HandleEvent(OnSendPlaybackPanelDuration message)
         {
-            Debug.Log("Orchestrator Handle OnSendPlaybackPanelDuration " + message.FlushTime + " song " + message.Song.SongInfo.SongName);
+            Debug.Log("Orchestrator Handle OnSendPlaybackPanelDuration " + message.FlushTime + " song " + message.Song?.SongInfo.SongName);
             // Only writes to preferences and does not send or reset counters. Sending is left to
             // the panel close or a stored-session request.
             if (message.FlushTime)

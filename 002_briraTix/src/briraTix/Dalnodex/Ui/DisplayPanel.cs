@@ -157,7 +157,7 @@ namespace briraTix.Dalnodex.Ui
 
         public virtual void UpdateMenuPanelHeaderForCurrentGroupDisplay()
         {
-            if (!isDisplaying)
+            if (!isDisplaying || !MonoBehaviourSingleton<GuiManager>.Instance.IsPanelActive(PanelType.MainPanel))
             {
                 return;
             }

@@ -286,6 +286,11 @@ namespace briraTix.Dalnodex.Ui {
 				EventBus.Instance.PostEvent(new OnSendPlayEnabled() {
 					Enabled = started
 				});
+				if (started) {
+					EventBus.Instance.PostEvent(new OnSendPlaybackStarted() {
+						Song = userSong
+					});
+				}
 			};
 			debugObject.SetActive(PlaybackLoader.IsPlayback);
 			initialized = true;

@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using System.Linq;
+using briraTix.Dalnodex.DataAccess;
+using briraTix.Dalnodex.Enum;
+using briraTix.Dalnodex.Events;
+using briraTix.Dalnodex.Events.Models;
+using briraTix.Dalnodex.Models;
+using briraTix.Dalnodex.Ui;
+using briraTix.InApp;
+using Dalnodex.Tests;
+using UnityEngine;
+using Xunit;
+
+namespace Host.Tests
+{
+    /// <summary>
+    /// The profile: the week's practice, sync, the statistics export, the password, the legal text and the
+    /// subscription.
+    /// </summary>
+    [Collection("app")]
+    public sealed class ProfileTests : AppTest
+    {
+        /// <summary>
+        /// Keeps a ten minutes' practice of Shop Jingle as Playback does on closing while offline.
+        /// </summary>
+        private static void KeepSession(string email)
+        {
+            PlayerPreferencesManager.UpdateSessionData(email, "5", -1, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), 600, 300, false);
+        }
+
+        [Fact]
+        public void SyncSendsTheKeptSessionAndTheWeekShowsIt()
+        {
+            string email = App.SignUp();
+            KeepSession(email);
+            App.Click("Profile");
+            App.UntilShown("Previous Week");
+            Assert.DoesNotContain("10min", App.Shown());
+
+            App.Click("Sync");
+            App.Until(() => !PlayerPreferencesManager.GetSessionListForID(email).Any(), "the session sent");
+            App.Click("Back");
+            App.Click("Profile");
+            App.UntilShown("10min");
+        }
+
+        [Fact]
+        public void ExportCsvSavesThePracticeSessions()
+        {
+            string email = App.SignUp();
+            KeepSession(email);
+            EventBus.Instance.PostEvent(new OnRequestFireStoredSessionsIfAny());
+            App.Until(() => !PlayerPreferencesManager.GetSessionListForID(email).Any(), "the session sent");
+            App.Click("Profile");
+            DateTime clicked = DateTime.Now.AddSeconds(-1);
+            App.Click("Export CSV");
+
+            App.Until(() => !Blocker.Instance.IsActive(), "the export");
+            string saved = Directory.GetFiles(Application.persistentDataPath, "*.CSV").Single(f => File.GetLastWriteTime(f) >= clicked);
+            Assert.Contains(",5,\"Shop Jingle\",-1,600,300,", File.ReadAllText(saved));
+        }
+
+        [Fact]
+        public void PasswordChangesOnlyWithTheRightCurrentPasswordAndTheNextStartUsesTheNewOne()
+        {
+            App.SignUp("secret-1");
+            App.Click("Profile");
+            App.Click("Change Password");
+            App.Type("Current Password", "secret-9");
+            App.Type("New Password", "secret-2");
+            App.Type("Repeat New Password", "secret-2");
+            App.Click("Continue");
+            App.UntilShown("Your current password is incorrect.");
+            App.Click("OK");
+
+            App.Type("Current Password", "secret-1");
+            App.Click("Continue");
+            App.UntilShown("Your password changed successfully");
+            App.Start(freshInstall: false);
+            App.UntilMainScreen();
+        }
+
+        [Fact]
+        public void LegalShowsTheLatestTerms()
+        {
+            App.SignUp();
+            App.Click("Profile");
+            App.Click("Legal");
+            App.UntilShown("briraTix terms of use, version 2.");
+            Assert.StartsWith("Legal\n", App.Shown());
+        }
+
+        [Fact]
+        public void RegularUserIsOfferedPremiumButTheStoreRefusesThePurchase()
+        {
+            App.SignUp();
+            App.Click("Profile");
+            App.UntilShown("Regular User");
+            App.Click("Go Premium");
+            App.Until(() => App.Shows(PanelType.PurchaseSubscription) && InAppConnector.Instance.IsInitialized(), "the store");
+            SubscriptionProductInfo monthly = AppFixture.Await<System.Collections.Generic.List<SubscriptionProductInfo>>(DataManager.Instance.GetStoreSubscriptions).First();
+
+            GuiManager.Instance.GetPanel<SubscriptionPurchasePanel>(PanelType.PurchaseSubscription).PurchaseSubscription(monthly);
+            App.UntilShown("Purchase failed, please try again");
+            Assert.Empty(GuiManager.Instance.UserProfile.ListUserSubscription);
+        }
+    }
+}

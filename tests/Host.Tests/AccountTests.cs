@@ -1,13 +1,9 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using briraTix.Dalnodex.DataAccess;
 using briraTix.Dalnodex.Enum;
-using briraTix.Dalnodex.Models;
 using briraTix.Dalnodex.Ui;
 using briraTix.Login;
-using Dalnodex.Tests;
 using UnityEngine;
 using Xunit;
 
@@ -117,8 +113,7 @@ namespace Host.Tests
         public void StoredLessonSongPlaysOfflineAndItsLessonIsCompletedOnceReconnected()
         {
             App.LogIn();
-            UserProfile profile = GuiManager.Instance.UserProfile;
-            App.Until(() => DataManager.Instance.MyLocalSongs(profile).Any(s => s.SongInfo.ServerGUID == "1" && File.Exists(s.LocalFilePath)), "the lesson song stored");
+            App.Until(() => DataManager.Instance.MyLocalSongs(GuiManager.Instance.UserProfile).Any(s => s.SongInfo.ServerGUID == "1" && File.Exists(s.LocalFilePath)), "the lesson song stored");
             App.Offline(() =>
             {
                 App.Click("Library");
@@ -128,19 +123,15 @@ namespace Host.Tests
                 App.UntilShown("Piano Foundations");
                 App.Click("Piano Foundations");
                 App.Click("Ragas Slow melodies.");
-                App.Click("Morning Raga Meera Iyer");
-                App.Until(() => App.Shows(PanelType.Playback) && App.Shown().StartsWith("Morning Raga\nMeera Iyer\nMenu"), "the stored song");
-                App.Playback.Player.View.SetSpeed(8f);
-                App.Click("Play");
-                App.Until(() => !App.Playback.Player.Controller.SongPlayer.IsPlaying, "the end of the song");
+                App.OpenSong("Morning Raga", "Meera Iyer");
+                App.PlayToTheEnd();
                 App.Click("Menu");
                 App.UntilMainScreen();
             });
 
             App.Click("Reconnect");
             App.UntilShown("Your internet connection is back up.");
-            App.Until(() => AppFixture.Await<List<ClassInfo>>(done => DataManager.Instance.GetClassesFromJson(profile, (ok, classes) => done(classes)))
-                .Single().lessonsList.Single(l => l.serverLessonInfoID == 1).isCompletedFlag, "the lesson completed");
+            App.UntilLessonCompleted(1);
         }
     }
 }

@@ -1,11 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using briraTix.Dalnodex.DalnodexAnalytics;
 using briraTix.Dalnodex.DataAccess;
 using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Events;
-using briraTix.Dalnodex.Events.Models;
+using briraTix.Dalnodex.Models;
 using briraTix.Dalnodex.Setup;
 using briraTix.Dalnodex.Ui;
 using briraTix.Host;
@@ -139,6 +140,36 @@ namespace Host.Tests
         public static void UntilMainScreen()
         {
             Until(() => Shows(PanelType.MainPanel) && !Blocker.Instance.IsActive(), "the main screen");
+        }
+
+        /// <summary>
+        /// Taps the song shown and waits until Playback has loaded it.
+        /// </summary>
+        public static void OpenSong(string song, string artist)
+        {
+            UntilShown(song + "\n" + artist);
+            Click(song + " " + artist);
+            Until(() => Shows(PanelType.Playback) && Shown().StartsWith(song + "\n" + artist + "\nMenu"), "the song in Playback");
+        }
+
+        /// <summary>
+        /// Plays the song in Playback to its end, eight times as fast.
+        /// </summary>
+        public static void PlayToTheEnd()
+        {
+            Playback.Player.View.SetSpeed(8f);
+            Click("Play");
+            Until(() => !Playback.Player.Controller.SongPlayer.IsPlaying, "the end of the song");
+        }
+
+        /// <summary>
+        /// Waits until the server has the user's lesson completed.
+        /// </summary>
+        public static void UntilLessonCompleted(int lesson)
+        {
+            UserProfile profile = GuiManager.Instance.UserProfile;
+            Until(() => AppFixture.Await<List<ClassInfo>>(done => DataManager.Instance.GetClassesFromJson(profile, (ok, classes) => done(classes)))
+                .Single().lessonsList.Single(l => l.serverLessonInfoID == lesson).isCompletedFlag, "the lesson completed");
         }
 
         /// <summary>

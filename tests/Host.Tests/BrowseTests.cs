@@ -1,4 +1,3 @@
-using System;
 using briraTix.Dalnodex.Enum;
 using UnityEngine;
 using Xunit;
@@ -55,7 +54,7 @@ namespace Host.Tests
         {
             App.LogIn();
             App.Click("Library");
-            App.UntilShown("Recently Played\nMorning Raga\nAsha Verma\nHome");
+            App.UntilShown("Songs\nAlbums\nRecently Played\nMorning Raga\nAsha Verma\nHome");
             App.Click("Albums");
             App.UntilShown("Recently Played\nCity Lights\nThe Harbour Band\nRaga Mornings\nAsha Verma\nHome");
             App.Click("Recently Played");

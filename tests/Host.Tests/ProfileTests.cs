@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using briraTix.Dalnodex.DataAccess;
@@ -99,7 +100,7 @@ namespace Host.Tests
             App.UntilShown("Regular User");
             App.Click("Go Premium");
             App.Until(() => App.Shows(PanelType.PurchaseSubscription) && InAppConnector.Instance.IsInitialized(), "the store");
-            SubscriptionProductInfo monthly = AppFixture.Await<System.Collections.Generic.List<SubscriptionProductInfo>>(DataManager.Instance.GetStoreSubscriptions).First();
+            SubscriptionProductInfo monthly = AppFixture.Await<List<SubscriptionProductInfo>>(DataManager.Instance.GetStoreSubscriptions).First();
 
             GuiManager.Instance.GetPanel<SubscriptionPurchasePanel>(PanelType.PurchaseSubscription).PurchaseSubscription(monthly);
             App.UntilShown("Purchase failed, please try again");

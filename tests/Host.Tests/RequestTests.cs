@@ -1,4 +1,3 @@
-using System;
 using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Ui;
 using Dalnodex.Tests;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using briraTix.Dalnodex.DataAccess;
@@ -22,16 +23,6 @@ namespace Host.Tests
         {
             base.Dispose();
             Environment.SetEnvironmentVariable("UNITY_AUDIO_OUT", null);
-        }
-
-        /// <summary>
-        /// Taps the song shown and waits until Playback has loaded it.
-        /// </summary>
-        private static void Open(string song, string artist)
-        {
-            App.UntilShown(song + "\n" + artist);
-            App.Click(song + " " + artist);
-            App.Until(() => App.Shows(PanelType.Playback) && App.Shown().StartsWith(song + "\n" + artist + "\nMenu"), "the song in Playback");
         }
 
         /// <summary>
@@ -63,7 +54,7 @@ namespace Host.Tests
 
             string sound = Path.Combine(Path.GetTempPath(), AppFixture.Unique("sound") + ".wav");
             App.SignUp();
-            Open("Shop Jingle", "Studio Choir");
+            App.OpenSong("Shop Jingle", "Studio Choir");
             Assert.All(new[] { "melodic-0-0", "drum-0-0", "drum-127-127" }, code => Assert.True(File.Exists(Path.Combine(instruments, "windows", code + ".wav"))));
 
             Environment.SetEnvironmentVariable("UNITY_AUDIO_OUT", sound);
@@ -85,16 +76,16 @@ namespace Host.Tests
         public void FavouriteSongJoinsTheLibraryAndTheServersFavourites()
         {
             App.SignUp();
-            Open("Shop Jingle", "Studio Choir");
+            App.OpenSong("Shop Jingle", "Studio Choir");
             App.Click("Favorite off");
             App.UntilShown("Favorite\non");
             App.Click("Menu");
             App.UntilMainScreen();
             App.Click("Library");
-            App.UntilShown("Recently Played\nShop Jingle");
+            App.UntilShown("Songs\nAlbums\nRecently Played\nShop Jingle");
 
             UserProfile profile = GuiManager.Instance.UserProfile;
-            var library = AppFixture.Await<System.Collections.Generic.List<UserSong>>(done => UserSongFC.Instance.Get(profile, (ok, songs) => done(songs)));
+            var library = AppFixture.Await<List<UserSong>>(done => UserSongFC.Instance.Get(profile, (ok, songs) => done(songs)));
             Assert.True(library.Single(s => s.SongInfo.SongName == "Shop Jingle").FavoriteFlag);
         }
 
@@ -118,14 +109,10 @@ namespace Host.Tests
             App.Click("Piano Foundations");
             App.UntilShown("First steps\nRagas\nSlow melodies.\nRhythm\nSteady beat");
             App.Click("Ragas Slow melodies.");
-            Open("Morning Raga", "Meera Iyer");
-            App.Playback.Player.View.SetSpeed(8f);
-            App.Click("Play");
-            App.Until(() => !App.Playback.Player.Controller.SongPlayer.IsPlaying, "the end of the song");
+            App.OpenSong("Morning Raga", "Meera Iyer");
+            App.PlayToTheEnd();
 
-            UserProfile profile = GuiManager.Instance.UserProfile;
-            App.Until(() => AppFixture.Await<System.Collections.Generic.List<ClassInfo>>(done => DataManager.Instance.GetClassesFromJson(profile, (ok, classes) => done(classes)))
-                .Single().lessonsList.Single(l => l.serverLessonInfoID == 1).isCompletedFlag, "the lesson completed");
+            App.UntilLessonCompleted(1);
         }
     }
 }

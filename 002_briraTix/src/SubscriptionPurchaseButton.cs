@@ -24,6 +24,6 @@ public class SubscriptionPurchaseButton : MonoBehaviour
 	[UsedImplicitly]
 	public void OnClicked()
 	{
-
+		onClicked(subscriptionProduct);
 	}
 }

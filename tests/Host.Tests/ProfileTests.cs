@@ -11,6 +11,7 @@ using briraTix.Dalnodex.Ui;
 using briraTix.InApp;
 using Dalnodex.Tests;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 namespace Host.Tests
@@ -95,14 +96,15 @@ namespace Host.Tests
         [Fact]
         public void RegularUserIsOfferedPremiumButTheStoreRefusesThePurchase()
         {
+            StandInStore.Offer("premium_monthly", "$4.99");
             App.SignUp();
             App.Click("Profile");
             App.UntilShown("Regular User");
             App.Click("Go Premium");
-            App.Until(() => App.Shows(PanelType.PurchaseSubscription) && InAppConnector.Instance.IsInitialized(), "the store");
-            SubscriptionProductInfo monthly = AppFixture.Await<List<SubscriptionProductInfo>>(DataManager.Instance.GetStoreSubscriptions).First();
+            App.UntilShown("premium_monthly - $4.99");
+            Assert.DoesNotContain("premium_yearly", App.Shown());
 
-            GuiManager.Instance.GetPanel<SubscriptionPurchasePanel>(PanelType.PurchaseSubscription).PurchaseSubscription(monthly);
+            App.Click("premium_monthly - $4.99");
             App.UntilShown("Purchase failed, please try again");
             Assert.Empty(GuiManager.Instance.UserProfile.ListUserSubscription);
         }

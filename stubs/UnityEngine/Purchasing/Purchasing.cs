@@ -1,7 +1,8 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), a billing service that can't be had here. The store takes
 // the products it is initialized with, but none is for sale: each is unavailable, with no price of its own,
-// a purchase fails as unpaid (PaymentDeclined) and a restore restores nothing. Only a test's own call to
-// StandInStore.Pay makes a product paid; then its purchase and restore deliver it with the test's receipt.
+// a purchase fails as unpaid (PaymentDeclined) and a restore restores nothing. Only a test's own calls change
+// that: StandInStore.Offer puts a product on sale at a price (its purchase still fails as unpaid), and
+// StandInStore.Pay makes it paid; then its purchase and restore deliver it with the test's receipt.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -69,11 +70,14 @@ namespace UnityEngine.Purchasing
 
         public ProductDefinition definition { get; }
 
-        public ProductMetadata metadata { get; } = new ProductMetadata();
+        public ProductMetadata metadata
+        {
+            get { return new ProductMetadata { localizedPriceString = StandInStore.Price(this.definition.id) ?? string.Empty }; }
+        }
 
         public bool availableToPurchase
         {
-            get { return this.hasReceipt; }
+            get { return this.hasReceipt || StandInStore.Price(this.definition.id) != null; }
         }
 
         public bool hasReceipt
@@ -196,6 +200,8 @@ namespace UnityEngine.Purchasing
     {
         private static readonly Dictionary<string, string> paid = new Dictionary<string, string>();
 
+        private static readonly Dictionary<string, string> prices = new Dictionary<string, string>();
+
         private readonly IStoreListener listener;
 
         internal StandInStore(IStoreListener listener, ProductCollection products)
@@ -212,6 +218,19 @@ namespace UnityEngine.Purchasing
         public static void Pay(string productId, string receipt)
         {
             paid[productId] = receipt;
+        }
+
+        /// <summary>
+        /// For tests only: puts the product on sale at the price, unpaid.
+        /// </summary>
+        public static void Offer(string productId, string price)
+        {
+            prices[productId] = price;
+        }
+
+        internal static string Price(string productId)
+        {
+            return prices.TryGetValue(productId, out string price) ? price : null;
         }
 
         internal static string Receipt(string productId)

@@ -42,7 +42,7 @@ public class VideoPopupPlayer : BasePanel
 
     private void HandleSevereError()
     {
-        global::Component_VideoPlayer.VideoPlayer.Instance.OnClosed -= HandleSevereError;
+        global::Component_VideoPlayer.VideoPlayer.Instance.OnSevereError -= HandleSevereError;
         ScreenHelper.ForcePortrait();
         Debug.Log("SEVERE ERROR Playing VIDEO PLAYER");
         Close();

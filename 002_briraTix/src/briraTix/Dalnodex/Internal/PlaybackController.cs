@@ -84,7 +84,7 @@ namespace briraTix.Dalnodex.Internal
                 panel.Player.LoadSong(songPackage, success =>
                {
                    Blocker.Instance.Hide();
-                   PostEvent(new OnSendTabData { TabData = new TabDisplayData { UserSong = userSong } });
+                   PostEvent(new OnSendTabData { TabData = success ? new TabDisplayData { UserSong = userSong } : null });
                    Debug.Log("Finished loading song!");
                });
 

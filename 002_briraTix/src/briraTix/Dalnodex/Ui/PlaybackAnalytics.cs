@@ -112,11 +112,9 @@ namespace briraTix.Dalnodex.Ui {
 					float tempoValue = tempo.A;
 					float speedValue = tempo.B;
 
-					// The event's speed field receives the first pair value and its tempo field
-					// the second.
 					EventBus.Instance.PostEvent(new OnSpeedChanged() {
-						speedValue = Convert.ToSingle(tempoValue),
-						tempoValue = speedValue
+						speedValue = speedValue,
+						tempoValue = tempoValue
 					});
 				}
 

@@ -264,10 +264,11 @@ namespace Server
                         + "<p>Name <input name=\"name\"></p><p>E-mail <input name=\"email\"></p><p><button>Sign in</button></p></form>");
                 }
 
-                // The same e-mail always gets the same Facebook id.
+                // The same e-mail always gets the same Facebook id; the account's e-mail is made from that id, which the
+                // app's automatic login sends back as the id.
                 var facebookId = (BitConverter.ToUInt64(SHA256.HashData(Encoding.UTF8.GetBytes(email.Trim().ToLowerInvariant()))) % 1000000000000000UL).ToString();
                 entry["name"] = name.Trim();
-                entry["email"] = email.Trim();
+                entry["email"] = facebookId + "@facebook.com";
                 entry["facebook_id"] = facebookId;
                 entry["flg_authenticated"] = true;
                 return Page("Facebook sign-in", "<p>Signed in as " + WebUtility.HtmlEncode(name.Trim()) + ". You can go back to the app.</p>");

@@ -16,6 +16,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Server
 {
@@ -40,8 +41,9 @@ namespace Server
             // Recordings arrive as Base64 in one JSON body.
             builder.WebHost.ConfigureKestrel(options => options.Limits.MaxRequestBodySize = 256L * 1024 * 1024);
 
-            var app = builder.Build();
             var store = new Store(builder.Configuration["data"] ?? Path.Combine(AppContext.BaseDirectory, "data"));
+            builder.Services.AddSingleton(store);
+            var app = builder.Build();
             var key = Environment.GetEnvironmentVariable("BRIRATIX_API_KEY") ?? "YOUR_API_HASH_KEY";
             var gate = new SemaphoreSlim(1);
             app.Use(async (context, next) =>

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Server;
 using UnityEngine;
 using Xunit;
 
@@ -24,8 +26,14 @@ namespace Dalnodex.Tests
             Environment.SetEnvironmentVariable("BRIRATIX_API_KEY", "k3y-of-16-chars!");
             this.server = Server.ServerApp.Build(new[] { "--urls", "http://127.0.0.1:0" });
             this.server.StartAsync().GetAwaiter().GetResult();
+            Store = this.server.Services.GetRequiredService<Store>();
             Environment.SetEnvironmentVariable("BRIRATIX_SERVER", this.server.Urls.First());
         }
+
+        /// <summary>
+        /// What the server stand-in holds, to read what the app sent it.
+        /// </summary>
+        public static Store Store { get; private set; }
 
         /// <summary>
         /// A name no other test uses, so each test keeps to its own rows of the shared database.

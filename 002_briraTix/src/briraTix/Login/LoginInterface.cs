@@ -161,6 +161,7 @@ namespace briraTix.Login
                                 if (onCompletedTorF)
                                 {
                                     NewUser = true;
+                                    p_loginData.Email = MonoBehaviourSingleton<GuiManager>.Instance.UserProfile.Email;
                                     onLoginComplete?.Invoke(LoginResults.Success, MonoBehaviourSingleton<GuiManager>.Instance.UserProfile, p_loginData);
                                 }
                                 else
@@ -302,6 +303,8 @@ namespace briraTix.Login
                         UserName = username,
                         Location = "IN",
                         TestUserFlag = 0,
+                        NewestVersion = Utilities.GetVersionNumber(),
+                        LastNewestVersion = Utilities.GetVersionNumber(),
                         UserProvider = new UserProvider
                         {
                             ProviderGuid = ((int)SocialNetwork.FACEBOOK).ToString(),

@@ -171,9 +171,9 @@ namespace briraTix.Dalnodex.Internal
             {
                 case LoginResults.Success:
                     {
-                        // Only EMAIL and NONE logins store the last social network, so social and
-                        // auto logins leave the stored value unchanged.
-                        if (loginData.LoginType == LoginType.EMAIL || loginData.LoginType == LoginType.NONE)
+                        // Interactive logins store the last social network, so auto and offline
+                        // logins leave the stored value unchanged.
+                        if (loginData.LoginType == LoginType.EMAIL || loginData.LoginType == LoginType.NONE || loginData.LoginType == LoginType.SOCIAL_NETWORK)
                         {
                             PlayerPreferencesManager.LastLoginSocialNetwork = loginData.SocialNetwork;
                         }

@@ -1,9 +1,10 @@
 // Part of the stand-in for the app's backend API: classes with their producers, modules, topics and
 // lessons and each user's progress through them, submitted recordings, practice sessions and the
-// weekly statistics (and their CSV) made from them.
+// weekly statistics (and their CSV) made from them; the videos of classes, modules and topics.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -17,7 +18,7 @@ namespace Server
     {
         public static void Map(WebApplication app, Store store)
         {
-            app.MapGet("/classes/userClasses/{email}", (string email) =>
+            app.MapGet("/classes/userClasses/{email}", (string email, HttpRequest request) =>
             {
                 var user = store.User(email);
                 if (user == null)
@@ -26,7 +27,7 @@ namespace Server
                 }
 
                 var completed = user["completed"].AsArray().Select(id => id.ToString()).ToHashSet();
-                var classes = store.List("classes").DeepClone().AsArray();
+                var classes = Classes(store, request);
                 foreach (var node in classes)
                 {
                     var progress = Progress(node.AsObject(), completed);
@@ -35,6 +36,13 @@ namespace Server
 
                 // The app counts the classes under "classes" but reads them as the first value of data.
                 return Ok(new JsonObject { ["classes"] = classes });
+            });
+            app.MapGet("/classes/getClassProducer/{id}", (string id, HttpRequest request) =>
+                Ok(new JsonArray(Classes(store, request).Where(c => Str(c, "producer_id") == id).Select(c => c.DeepClone()).ToArray())));
+            app.MapGet("/videos/{name}", (string name) =>
+            {
+                var path = Path.Combine(store.DataPath, "videos", Path.GetFileName(name));
+                return File.Exists(path) ? Results.File(File.ReadAllBytes(path), "video/mp4", name) : Fail(404, "no video " + name);
             });
             app.MapGet("/producer/getStudioProducerInfo/{id}", (string id) =>
             {
@@ -123,6 +131,14 @@ namespace Server
 
                 return Results.File(Encoding.UTF8.GetBytes(csv.ToString()), "text/csv", "stats.csv");
             });
+        }
+
+        /// <summary>
+        /// The classes of the catalogue; a video kept on this server is listed by its path, the app gets its full address.
+        /// </summary>
+        private static JsonArray Classes(Store store, HttpRequest request)
+        {
+            return JsonNode.Parse(store.List("classes").ToJsonString().Replace("\"/videos/", "\"" + BaseUrl(request) + "/videos/")).AsArray();
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace Server
         /// <summary>
         /// Paths the browser opens (site pages) and file links handed out by the API: these carry no header.
         /// </summary>
-        private static readonly string[] OpenPaths = { "/SubscriptionFaq", "/facebook/login", "/password/reset", "/account/verify", "/song/package", "/instruments/files" };
+        private static readonly string[] OpenPaths = { "/SubscriptionFaq", "/facebook/login", "/password/reset", "/account/verify", "/song/package", "/instruments/files", "/videos" };
 
         /// <summary>
         /// Builds the server: --urls (default http://127.0.0.1:5055) and --data (default the data folder beside the program).

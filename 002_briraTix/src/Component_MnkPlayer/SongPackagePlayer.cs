@@ -67,6 +67,17 @@ namespace Component_MnkPlayer
         }
 
         /// <summary>
+        /// The share button's handler: hands the recording at that path to whoever shares it.
+        /// </summary>
+        public void ShareRecording(string path)
+        {
+            if (this.Share != null)
+            {
+                this.Share(path);
+            }
+        }
+
+        /// <summary>
         /// Keeps the player's view below a header of the given height.
         /// </summary>
         public void SetHeaderHeight(float height)

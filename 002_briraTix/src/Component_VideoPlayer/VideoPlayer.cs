@@ -5,11 +5,16 @@ using UnityEngine.UI;
 namespace Component_VideoPlayer
 {
     /// <summary>
-    /// The video screen. Video cannot be shown here: it shows the video's address until the user closes it.
+    /// The video screen: plays a video through Unity's video player, shows its address and its progress on the seek
+    /// bar, and closes at the video's end or when the user closes it.
     /// </summary>
     public class VideoPlayer : MonoBehaviour
     {
         [SerializeField] private Text urlText;
+
+        [SerializeField] private UnityEngine.Video.VideoPlayer player;
+
+        [SerializeField] private VideoSlider slider;
 
         public static VideoPlayer Instance { get; private set; }
 
@@ -24,15 +29,14 @@ namespace Component_VideoPlayer
         {
             if (!Uri.IsWellFormedUriString(url, UriKind.Absolute))
             {
-                if (this.OnSevereError != null)
-                {
-                    this.OnSevereError();
-                }
-
+                this.HandleError(this.player, "not a video address: " + url);
                 return;
             }
 
             this.urlText.text = url;
+            this.slider.Reset();
+            this.player.url = url;
+            this.player.Play();
         }
 
         /// <summary>
@@ -40,6 +44,7 @@ namespace Component_VideoPlayer
         /// </summary>
         public void Close()
         {
+            this.player.Stop();
             this.urlText.text = string.Empty;
             if (this.OnClosed != null)
             {
@@ -47,9 +52,30 @@ namespace Component_VideoPlayer
             }
         }
 
+        private void HandleError(UnityEngine.Video.VideoPlayer source, string message)
+        {
+            Debug.LogError("Video: " + message);
+            source.Stop();
+            if (this.OnSevereError != null)
+            {
+                this.OnSevereError();
+            }
+        }
+
         private void Awake()
         {
             Instance = this;
+            this.player.loopPointReached += source => this.Close();
+            this.player.errorReceived += this.HandleError;
+            this.slider.OnSliderChanged += progress => this.player.time = progress * this.player.length;
+        }
+
+        private void Update()
+        {
+            if (this.player.length > 0)
+            {
+                this.slider.SetCurrentProgress((float)(this.player.time / this.player.length));
+            }
         }
     }
 }

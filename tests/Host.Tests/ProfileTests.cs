@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using briraTix.Dalnodex.DataAccess;
@@ -107,6 +108,48 @@ namespace Host.Tests
             App.Click("premium_monthly - $4.99");
             App.UntilShown("Purchase failed, please try again");
             Assert.Empty(GuiManager.Instance.UserProfile.ListUserSubscription);
+        }
+
+        /// <summary>
+        /// The first date of the week shown.
+        /// </summary>
+        private static DateTime WeekShown()
+        {
+            DateTime date = default(DateTime);
+            App.Shown().Split('\n').First(line => DateTime.TryParseExact(line, "MMM dd yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out date));
+            return date;
+        }
+
+        [Fact]
+        public void ProfileGoesThroughTheWeeksWithTheirTopicsClearsTheCacheAndKeepsTheAutoLoginChoice()
+        {
+            string email = App.SignUp();
+            PlayerPreferencesManager.UpdateSessionData(email, "1", 1, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), 600, 300, false);
+            EventBus.Instance.PostEvent(new OnRequestFireStoredSessionsIfAny());
+            App.Until(() => !PlayerPreferencesManager.GetSessionListForID(email).Any(), "the session sent");
+            App.OpenSong("Shop Jingle", "Studio Choir");
+            App.Click("Menu");
+            App.UntilMainScreen();
+            App.Click("Profile");
+            App.UntilShown("Ragas");
+            DateTime week = WeekShown();
+            App.Click("Previous Week");
+            Assert.Equal(week.AddDays(-7), WeekShown());
+            Assert.DoesNotContain("Ragas", App.Shown());
+            App.Click("Next Week");
+            Assert.Equal(week, WeekShown());
+
+            App.Click("Clear Cache");
+            App.Click("Yes");
+            App.UntilShown("Application cache was cleared!");
+            Assert.Empty(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Songs")));
+            App.Click("OK");
+
+            App.Click("Auto-login on");
+            App.Start(freshInstall: false);
+            App.UntilMainScreen();
+            App.Click("Profile");
+            App.UntilShown("Auto-login\noff");
         }
     }
 }

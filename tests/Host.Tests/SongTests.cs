@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using briraTix.Dalnodex.DataAccess;
+using briraTix.Dalnodex.Internal;
 using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Models;
 using briraTix.Dalnodex.Ui;
+using Component_MnkPlayer;
 using Dalnodex.Tests;
 using UnityEngine;
 using Xunit;
@@ -107,12 +109,57 @@ namespace Host.Tests
             App.Click("Lessons");
             App.UntilShown("Your Classes\nPiano Foundations");
             App.Click("Piano Foundations");
-            App.UntilShown("First steps\nRagas\nSlow melodies.\nRhythm\nSteady beat");
+            App.UntilShown("First steps\nIntroduction\nFirst steps\nRagas\nSlow melodies.\nRhythm\nSteady beat");
             App.Click("Ragas Slow melodies.");
             App.OpenSong("Morning Raga", "Meera Iyer");
             App.PlayToTheEnd();
 
             App.UntilLessonCompleted(1);
+        }
+
+        [Fact]
+        public void SongFollowsTheTransportAndOpensAgainFromItsStoredFile()
+        {
+            App.SignUp();
+            App.OpenSong("Shop Jingle", "Studio Choir");
+            PlaybackView view = App.Playback.Player.View;
+            SongPackageController player = App.Playback.Player.Controller;
+            view.SetStartMeasure(2);
+            Assert.Equal(2, player.CurrentMeasure);
+            view.SetLoopStart(2);
+            view.SetLoopMode(PlaybackView.LoopMode.On);
+            view.SetSpeed(8f);
+            App.Click("Play");
+            App.Wait(1.5f);
+            Assert.True(player.SongPlayer.IsPlaying);
+            Assert.Equal(2, player.CurrentMeasure);
+            view.SetLoopMode(PlaybackView.LoopMode.Off);
+            App.Until(() => !player.SongPlayer.IsPlaying, "the end of the song");
+
+            App.Click("Menu");
+            App.UntilMainScreen();
+            string[] stored = Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Songs"));
+            App.OpenSong("Shop Jingle", "Studio Choir");
+            Assert.Equal(stored, Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Songs")));
+        }
+
+        [Fact]
+        public void OnlyTheLatestRequestedSongLoads()
+        {
+            App.SignUp();
+            App.OpenSong("Shop Jingle", "Studio Choir");
+            UserProfile profile = GuiManager.Instance.UserProfile;
+            UserSong jingle = DataManager.Instance.GetLocalUserSong(profile, DataManager.Instance.GetLocalSongInfo("5"));
+            var loaded = App.Playback.Player.Controller.SongPlayer.Song;
+
+            PlaybackController.Instance.SetLastRequestedSong(new UserSong { SongInfo = new SongInfo { ServerGUID = "1" } });
+            PlaybackController.Instance.LoadSong(jingle);
+            App.Wait(0.5f);
+            Assert.Same(loaded, App.Playback.Player.Controller.SongPlayer.Song);
+
+            PlaybackController.Instance.SetLastRequestedSong(jingle);
+            PlaybackController.Instance.LoadSong(jingle);
+            App.Until(() => App.Playback.Player.Controller.SongPlayer.Song != loaded, "the song loaded again");
         }
     }
 }

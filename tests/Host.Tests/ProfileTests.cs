@@ -108,5 +108,30 @@ namespace Host.Tests
             App.UntilShown("Purchase failed, please try again");
             Assert.Empty(GuiManager.Instance.UserProfile.ListUserSubscription);
         }
+
+        [Fact]
+        public void StoreReceiptTheServerDoesNotConfirmLeavesTheUserRegular()
+        {
+            StandInStore.Offer("premium_monthly", "$4.99");
+            StandInStore.Pay("premium_monthly", "receipt-1");
+            try
+            {
+                App.SignUp();
+                App.Click("Profile");
+                App.Click("Go Premium");
+                App.UntilShown("premium_monthly - $4.99");
+                App.Click("premium_monthly - $4.99");
+                App.UntilShown("Purchase failed, please try again");
+                App.Click("OK");
+                App.Until(() => !App.Shows(PanelType.ModalPanel), "the message closed");
+                Assert.StartsWith("Profile\nBack\nRegular User\n", App.Shown());
+                Assert.False(GuiManager.Instance.UserProfile.HasAcessToPremiumSongs(true));
+            }
+            finally
+            {
+                // No receipt: the product is unpaid again for the other tests.
+                StandInStore.Pay("premium_monthly", null);
+            }
+        }
     }
 }

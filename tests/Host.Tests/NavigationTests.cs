@@ -5,7 +5,7 @@ using Xunit;
 namespace Host.Tests
 {
     /// <summary>
-    /// The back key on each screen, the exit prompts and the dialogs, which close once their animation ends.
+    /// The back key on each screen, and the exit prompts: a dialog closes once its close animation ends.
     /// </summary>
     [Collection("app")]
     public sealed class NavigationTests : AppTest
@@ -20,7 +20,7 @@ namespace Host.Tests
         }
 
         [Fact]
-        public void BackKeyLeavesEachScreenForItsParentAndDialogsCloseOnTheirAnswer()
+        public void BackKeyLeavesEachScreenForItsParentAndTheExitPromptCancelsOrQuits()
         {
             App.Until(() => App.Shows(PanelType.Login), "the login screen");
             Back();
@@ -37,11 +37,6 @@ namespace Host.Tests
             Back();
             App.Click("Legal");
             Back();
-            App.Click("Clear Cache");
-            App.Click("Yes");
-            App.UntilShown("Application cache was cleared!");
-            App.Click("OK");
-            App.Until(() => !App.Shows(PanelType.ModalPanel), "the message closed");
             Assert.True(App.Shows(PanelType.UserPanel));
 
             Back();

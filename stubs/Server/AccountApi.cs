@@ -28,13 +28,13 @@ namespace Server
                 }
 
                 var password = Str(user, "password");
-                return password == "" || password != Str(body, "password") ? Fail(401, "wrong password") : Ok(LoggedIn(store, user, Str(body, "version")));
+                return password == "" || password != Str(body, "password") ? Fail(401, "wrong password") : Ok(LoggedIn(store, user, Str(body, "version"), request));
             });
             app.MapPost("/users/login/social", async (HttpRequest request) =>
             {
                 var body = await Body(request);
                 var user = Str(body, "userID") == "" ? null : store.Users.FirstOrDefault(u => Str(u["social"], Str(body, "type")) == Str(body, "userID"));
-                return user == null ? Fail(404, "no account for this sign-in") : Ok(LoggedIn(store, user, Str(body, "version")));
+                return user == null ? Fail(404, "no account for this sign-in") : Ok(LoggedIn(store, user, Str(body, "version"), request));
             });
             app.MapPost("/users/register", async (HttpRequest request) =>
             {
@@ -159,6 +159,7 @@ namespace Server
 
                 return Ok(ids.DeepClone());
             });
+            app.MapGet("/images/{name}", (string name) => Media(store, "images", name, "image/png"));
             app.MapGet("/users/getUserLocationDetails", (HttpContext context) =>
             {
                 var region = Str(store.Catalog["regions"], context.Connection.RemoteIpAddress?.ToString());
@@ -190,7 +191,7 @@ namespace Server
         /// After a log-in with the app's version: the newest version the user ran and the one before it,
         /// and whether a newer version is out.
         /// </summary>
-        private static JsonNode LoggedIn(Store store, JsonNode user, string version)
+        private static JsonNode LoggedIn(Store store, JsonNode user, string version, HttpRequest request)
         {
             var profile = user["profile"];
             var newest = Str(profile, "newest_version");
@@ -201,7 +202,10 @@ namespace Server
                 profile["update_version"] = running < Version.Parse(store.Config("LatestVersion")) ? 1 : 0;
             }
 
-            return Profile(user);
+            // A photo kept on this server is listed by its path; the app gets its full address.
+            var result = Profile(user);
+            result["photoURI"] = Str(profile, "photoURI").StartsWith('/') ? BaseUrl(request) + Str(profile, "photoURI") : Str(profile, "photoURI");
+            return result;
         }
 
         private static JsonNode Profile(JsonNode user)

@@ -39,11 +39,7 @@ namespace Server
             });
             app.MapGet("/classes/getClassProducer/{id}", (string id, HttpRequest request) =>
                 Ok(new JsonArray(Classes(store, request).Where(c => Str(c, "producer_id") == id).Select(c => c.DeepClone()).ToArray())));
-            app.MapGet("/videos/{name}", (string name) =>
-            {
-                var path = Path.Combine(store.DataPath, "videos", Path.GetFileName(name));
-                return File.Exists(path) ? Results.File(File.ReadAllBytes(path), "video/mp4", name) : Fail(404, "no video " + name);
-            });
+            app.MapGet("/videos/{name}", (string name) => Media(store, "videos", name, "video/mp4"));
             app.MapGet("/producer/getStudioProducerInfo/{id}", (string id) =>
             {
                 var producer = store.List("producers").FirstOrDefault(p => Str(p, "id") == id);

@@ -25,7 +25,7 @@ namespace Server
         /// <summary>
         /// Paths the browser opens (site pages) and file links handed out by the API: these carry no header.
         /// </summary>
-        private static readonly string[] OpenPaths = { "/SubscriptionFaq", "/facebook/login", "/password/reset", "/account/verify", "/song/package", "/instruments/files", "/videos" };
+        private static readonly string[] OpenPaths = { "/SubscriptionFaq", "/facebook/login", "/password/reset", "/account/verify", "/song/package", "/instruments/files", "/videos", "/images" };
 
         /// <summary>
         /// Builds the server: --urls (default http://127.0.0.1:5055) and --data (default the data folder beside the program).
@@ -133,6 +133,15 @@ namespace Server
         public static string BaseUrl(HttpRequest request)
         {
             return request.Scheme + "://" + request.Host;
+        }
+
+        /// <summary>
+        /// A file of the data folder's media folder (videos, images), as the app's players and image downloads fetch it.
+        /// </summary>
+        public static IResult Media(Store store, string folder, string name, string type)
+        {
+            var path = Path.Combine(store.DataPath, folder, Path.GetFileName(name));
+            return File.Exists(path) ? Results.File(File.ReadAllBytes(path), type, name) : Fail(404, "no file " + name);
         }
 
         /// <summary>

@@ -13,6 +13,7 @@ using briraTix.InApp;
 using Dalnodex.Tests;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Host.Tests
@@ -123,33 +124,77 @@ namespace Host.Tests
         [Fact]
         public void ProfileGoesThroughTheWeeksWithTheirTopicsClearsTheCacheAndKeepsTheAutoLoginChoice()
         {
-            string email = App.SignUp();
-            PlayerPreferencesManager.UpdateSessionData(email, "1", 1, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), 600, 300, false);
-            EventBus.Instance.PostEvent(new OnRequestFireStoredSessionsIfAny());
-            App.Until(() => !PlayerPreferencesManager.GetSessionListForID(email).Any(), "the session sent");
-            App.OpenSong("Shop Jingle", "Studio Choir");
-            App.Click("Menu");
-            App.UntilMainScreen();
-            App.Click("Profile");
-            App.UntilShown("Ragas");
-            DateTime week = WeekShown();
-            App.Click("Previous Week");
-            Assert.Equal(week.AddDays(-7), WeekShown());
-            Assert.DoesNotContain("Ragas", App.Shown());
-            App.Click("Next Week");
-            Assert.Equal(week, WeekShown());
+            // Clearing the cache empties the song and instrument folders: this runs on a device of its own.
+            string shared = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(shared, AppFixture.Unique("device")));
+            try
+            {
+                App.Start();
+                string email = App.SignUp();
+                PlayerPreferencesManager.UpdateSessionData(email, "1", 1, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), 600, 300, false);
+                EventBus.Instance.PostEvent(new OnRequestFireStoredSessionsIfAny());
+                App.Until(() => !PlayerPreferencesManager.GetSessionListForID(email).Any(), "the session sent");
+                App.OpenSong("Shop Jingle", "Studio Choir");
+                App.Click("Menu");
+                App.UntilMainScreen();
+                App.Click("Profile");
+                App.UntilShown("Ragas");
+                DateTime week = WeekShown();
+                App.Click("Previous Week");
+                Assert.Equal(week.AddDays(-7), WeekShown());
+                Assert.DoesNotContain("Ragas", App.Shown());
+                App.Click("Next Week");
+                Assert.Equal(week, WeekShown());
 
-            App.Click("Clear Cache");
-            App.Click("Yes");
-            App.UntilShown("Application cache was cleared!");
-            Assert.Empty(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Songs")));
-            App.Click("OK");
+                App.Click("Clear Cache");
+                App.Click("Yes");
+                App.UntilShown("Application cache was cleared!");
+                Assert.Empty(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Songs")));
+                App.Click("OK");
 
-            App.Click("Auto-login on");
-            App.Start(freshInstall: false);
-            App.UntilMainScreen();
+                App.Click("Auto-login on");
+                App.Start(freshInstall: false);
+                App.UntilMainScreen();
+                App.Click("Profile");
+                App.UntilShown("Auto-login\noff");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", shared);
+            }
+        }
+
+        [Fact]
+        public void UsersPhotoShowsOnTheProfile()
+        {
+            App.LogIn();
             App.Click("Profile");
-            App.UntilShown("Auto-login\noff");
+            App.Until(() => GuiManager.Instance.GetPanel<UserPanel>(PanelType.UserPanel).GetComponentsInChildren<Image>().Any(i => i.sprite?.texture.width == 48), "the user's photo");
+        }
+
+        [Fact]
+        public void StoreReceiptTheServerDoesNotConfirmLeavesTheUserRegular()
+        {
+            StandInStore.Offer("premium_monthly", "$4.99");
+            StandInStore.Pay("premium_monthly", "receipt-1");
+            try
+            {
+                App.SignUp();
+                App.Click("Profile");
+                App.Click("Go Premium");
+                App.UntilShown("premium_monthly - $4.99");
+                App.Click("premium_monthly - $4.99");
+                App.UntilShown("Purchase failed, please try again");
+                App.Click("OK");
+                App.Until(() => !App.Shows(PanelType.ModalPanel), "the message closed");
+                Assert.StartsWith("Profile\nBack\nRegular User\n", App.Shown());
+                Assert.False(GuiManager.Instance.UserProfile.HasAcessToPremiumSongs(true));
+            }
+            finally
+            {
+                // No receipt: the product is unpaid again for the other tests.
+                StandInStore.Pay("premium_monthly", null);
+            }
         }
     }
 }

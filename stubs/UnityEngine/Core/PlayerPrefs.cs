@@ -41,7 +41,9 @@ namespace UnityEngine
 
         public static void DeleteAll()
         {
-            store = new Store();
+            Values.Ints.Clear();
+            Values.Floats.Clear();
+            Values.Strings.Clear();
         }
 
         public static int GetInt(string key, int defaultValue = 0)

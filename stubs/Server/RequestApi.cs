@@ -51,10 +51,10 @@ namespace Server
                 {
                     found = new JsonObject
                     {
-                        ["id"] = store.Requests.Select(r => Int(r, "id")).DefaultIfEmpty(0).Max() + 1, ["songArtist"] = "", ["dat_added"] = Now(),
+                        ["id"] = store.Requests.Select(r => Int(r, "id")).DefaultIfEmpty(0).Max() + 1, ["dat_added"] = Now(),
                         ["requesters"] = new JsonArray(), ["songId"] = null, ["dat_fulfilled"] = null, ["fastTrack"] = 0, ["email"] = null, ["notified"] = new JsonArray()
                     };
-                    foreach (var key in keys)
+                    foreach (var key in keys.Concat(new[] { "songArtist", "lyricist", "year" }))
                     {
                         found[key] = Str(body, key).Trim();
                     }
@@ -117,7 +117,7 @@ namespace Server
             {
                 ["id"] = Int(request, "id"), ["songId"] = request["songId"]?.DeepClone(), ["songName"] = Str(request, "songName"),
                 ["musicDirector"] = Str(request, "musicDirector"), ["album"] = Str(request, "album"), ["movieName"] = Str(request, "movieName"),
-                ["songArtist"] = Str(request, "songArtist"), ["albumArtURI"] = Str(store.Song(Str(request, "songId")), "albumArtURI"),
+                ["songArtist"] = Str(request, "songArtist"), ["lyricist"] = Str(request, "lyricist"), ["year"] = Str(request, "year"), ["albumArtURI"] = Str(store.Song(Str(request, "songId")), "albumArtURI"),
                 ["dat_added"] = Str(request, "dat_added"), ["date_requested"] = Str(request, "dat_added"), ["requestsCounter"] = count,
                 ["numberOfRequests"] = count, ["requested"] = Lists(request["requesters"], email) ? 1 : 0,
                 ["fastTrack"] = Int(request, "fastTrack"), ["email"] = request["email"]?.DeepClone(), ["dat_fulfilled"] = request["dat_fulfilled"]?.DeepClone()

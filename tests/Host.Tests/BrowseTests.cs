@@ -1,5 +1,7 @@
+using System.Linq;
 using briraTix.Dalnodex.Enum;
 using UnityEngine;
+using UnityEngine.Analytics;
 using Xunit;
 
 namespace Host.Tests
@@ -28,6 +30,19 @@ namespace Host.Tests
 
             App.Click("Raga Mornings Asha Verma");
             App.UntilShown("Raga Mornings\nBack\n2019\nRaga Mornings\nAsha Verma\n1.\nMorning Raga\n2.\nEvening Raga");
+            App.Click("Back");
+
+            foreach (var (button, row, page) in new[]
+            {
+                ("See More Songs", "Recently Added Songs", "Recently Added Songs\nBack\nCalm Waters\nLata Rao\nCity Lights"), ("See All Albums", null, "Albums\nBack\nCity Lights\nThe Harbour Band\nRaga Mornings"),
+                ("Jingles", null, "Jingles\nBack\nShop Jingle\nStudio Choir\n*Home*"), ("BGM Scores", null, "BGM Scores\nBack\nCalm Waters\nLata Rao\n*Home*"),
+                ("Easy Playing", null, "Easy Playing\nBack\nEvening Raga\nAsha Verma\nMorning Raga\nAsha Verma\n*Home*")
+            })
+            {
+                App.Click(button, row);
+                App.UntilShown(page);
+                App.Click("Back");
+            }
         }
 
         [Fact]
@@ -47,6 +62,99 @@ namespace Host.Tests
             Assert.DoesNotContain("Song Names", App.Shown());
             Assert.Contains("Albums\nCity Lights\nThe Harbour Band", App.Shown());
             Assert.DoesNotContain("Raga Mornings", App.Shown());
+        }
+
+        [Fact]
+        public void SearchGroupsSongsByTheFieldThatMatched()
+        {
+            App.SignUp();
+            App.Click("Search");
+            foreach (var (text, group) in new[] { ("rain", "Movie Names\nMonsoon Dance"), ("silva", "Music Directors\nCity Lights\nThe Harbour Band\nShop Jingle"), ("rao", "Artists\nMonsoon Dance\nKiran Rao\nCalm Waters") })
+            {
+                App.Type("Search", text);
+                App.UntilShown("Results for All languages\n" + group);
+            }
+        }
+
+        /// <summary>
+        /// Whether the analytics got the search's result, found or not.
+        /// </summary>
+        private static bool Searched(string text, bool found)
+        {
+            return Analytics.Events.Any(e => e.Key == "search_result" && e.Value["search_string"].Equals(text) && e.Value["search_success"].Equals(found));
+        }
+
+        [Fact]
+        public void SearchThatFindsNothingOrFailsShowsNoResults()
+        {
+            App.SignUp();
+            App.Click("Search");
+            App.Type("Search", "zzzz");
+            App.Until(() => Searched("zzzz", true), "the empty search");
+            Assert.Contains("Results for All languages\nHome", App.Shown());
+
+            // A slash is not escaped in the search's address, so the server cannot answer it.
+            App.Type("Search", "a/b");
+            App.Until(() => Searched("a/b", false), "the failed search reported");
+            Assert.Contains("Results for All languages\nHome", App.Shown());
+        }
+
+        [Fact]
+        public void SongFavouritedInAListIsOnInThePlayerAndUnfavouritedThereLeavesTheLibrary()
+        {
+            App.SignUp();
+            App.Click("Search");
+            App.Type("Search", "jingle");
+            App.UntilShown("Shop Jingle");
+            App.Click("Favorite", "Shop Jingle");
+            App.Click("Library");
+            App.UntilShown("Recently Played\nShop Jingle");
+
+            App.OpenSong("Shop Jingle", "Studio Choir");
+            Assert.Contains("Favorite\non", App.Shown());
+            App.Click("Favorite on");
+            App.Click("Menu");
+            App.UntilMainScreen();
+            App.Click("Search");
+            App.Click("Library");
+            App.UntilShown("Recently Played\nHome");
+
+            // The search's row shows the song unfavourited too: a tap favourites it again.
+            App.Click("Search");
+            App.Click("Favorite", "Shop Jingle");
+            App.Click("Library");
+            App.UntilShown("Recently Played\nShop Jingle");
+        }
+
+        [Fact]
+        public void OfflineLibraryKeepsTheFavouritesAndFillsUpToTheMaxStoredSongs()
+        {
+            App.SignUp();
+            App.Click("Search");
+            App.Type("Search", "rao");
+            App.UntilShown("Calm Waters");
+            App.Click("Favorite", "Monsoon Dance");
+            App.Click("Favorite", "Calm Waters");
+            App.Click("Favorite", "Calm Waters");
+            App.Type("Search", "jingle");
+            App.UntilShown("Shop Jingle");
+            App.Click("Favorite", "Shop Jingle");
+            App.Click("Favorite", "Shop Jingle");
+
+            // The next start's sync stores the library's songs on the device.
+            App.Start(freshInstall: false);
+            App.UntilMainScreen();
+            PlayerPreferencesManager.SaveMaxStoredSongs(2);
+
+            App.Offline(() =>
+            {
+                App.Click("Library");
+                App.UntilShown("Your internet connection is down.");
+                App.Click("OK");
+                App.UntilShown("Stored Songs");
+                App.UntilShown("Monsoon Dance");
+                Assert.Single(new[] { "Calm Waters", "Shop Jingle" }, song => App.Shown().Contains(song));
+            });
         }
 
         [Fact]

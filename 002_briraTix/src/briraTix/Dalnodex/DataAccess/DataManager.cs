@@ -1063,7 +1063,7 @@ namespace briraTix.Dalnodex.DataAccess {
 
 			RequestSong (  p_userProfile, p_songRequest.SongName,
 				p_songRequest.MusicDirector,p_songRequest.SongArtist,	p_songRequest.Album,
-				p_songRequest.Lyricist, p_songRequest.MovieName, p_success);
+				p_songRequest.Lyricist, p_songRequest.MovieName, null, p_success);
 		}
 
 
@@ -1074,11 +1074,14 @@ namespace briraTix.Dalnodex.DataAccess {
 		/// <param name="p_userProfile">Profile to request for.</param>
 		/// <param name="song">Song requested by User.</param>
 		public void  RequestSong(UserProfile p_userProfile, string SongName, string musicDirector, string SongArtist,
-			string SongAlbum, string Lyricist, string movieName, System.Action<bool> onFinishCallback) {
+			string SongAlbum, string Lyricist, string movieName, string year, System.Action<bool> onFinishCallback) {
 			
 			string jsonData = JsonUtility.ToJson (new RequestSongData {
 				songName = SongName,
 				musicDirector = musicDirector,
+				songArtist = SongArtist,
+				lyricist = Lyricist,
+				year = year,
 				album = SongAlbum,
 				email = p_userProfile.Email,
 				movieName = movieName,
@@ -2643,6 +2646,9 @@ namespace briraTix.Dalnodex.DataAccess {
 			public string email;
 			public string songName;
 			public string musicDirector;
+			public string songArtist;
+			public string lyricist;
+			public string year;
 			public string album;
 			public string requestDate;
 			public string movieName;

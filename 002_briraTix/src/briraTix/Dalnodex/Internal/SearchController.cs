@@ -139,10 +139,8 @@ namespace briraTix.Dalnodex.Internal
                 searchDisplayDataToSend.SearchType = SearchTypes.World;
                 searchDisplayDataToSend.SearchString = p_searchString;
                 searchDisplayDataToSend.FoundString = false;
-                // On failure both dictionaries are null rather than empty, unlike the success
-                // path.
-                searchDisplayDataToSend.DictOfDisplayDatas = null;
-                searchDisplayDataToSend.DictListsSearchedSongs = null;
+                searchDisplayDataToSend.DictOfDisplayDatas = new Dictionary<DisplayObjectType, List<object>>();
+                searchDisplayDataToSend.DictListsSearchedSongs = new Dictionary<WorldSearchSubCategories, List<UserSong>>();
 
                 PostEvent(searchDisplayDataToSend);
             };
@@ -581,7 +579,7 @@ namespace briraTix.Dalnodex.Internal
         public void RequestSong(UserProfile p_userProfile, string SongName,string musicDirector , string SongArtist, string SongAlbum, string Lyricist, string movieName,string year)
         {
             // The event is posted only on success. A failed request gives listeners no signal.
-            DataManager.Instance.RequestSong(p_userProfile, SongName, musicDirector,SongArtist, SongAlbum, Lyricist, movieName, (success) => {
+            DataManager.Instance.RequestSong(p_userProfile, SongName, musicDirector,SongArtist, SongAlbum, Lyricist, movieName, year, (success) => {
 
                 if (success)
                 {

@@ -1,4 +1,9 @@
+using System.Collections.Generic;
+using System.Linq;
+using briraTix.Dalnodex.DataAccess;
 using briraTix.Dalnodex.Enum;
+using briraTix.Dalnodex.Environment;
+using briraTix.Dalnodex.Models;
 using briraTix.Dalnodex.Ui;
 using Dalnodex.Tests;
 using UnityEngine;
@@ -24,8 +29,18 @@ namespace Host.Tests
             App.UntilShown("Harbour Lights");
             Assert.Contains("Desert Wind", App.Shown());
             App.Click("Back");
+            Assert.Contains("(new fulfilled requests)", App.Shown());
             App.Click("Fulfilled Requests");
             App.UntilShown("Fulfilled Requests\nBack\nMonsoon Dance");
+            Assert.DoesNotContain("(new fulfilled requests)", App.Shown());
+
+            // The server keeps them seen.
+            App.Start(freshInstall: false);
+            App.UntilMainScreen();
+            App.Click("Requests");
+            App.UntilShown("My Requests\nDesert Wind");
+            App.Wait(0.5f);
+            Assert.DoesNotContain("(new fulfilled requests)", App.Shown());
         }
 
         [Fact]
@@ -38,12 +53,41 @@ namespace Host.Tests
             App.Type("Song Name", song);
             App.UntilShown("Still No Match");
             App.Click("Still No Match");
-            App.Type("Artist", "Ravi Das");
+            var fields = new Dictionary<string, string>
+            {
+                ["Movie"] = "Night Sky", ["Music Director"] = "Anu Roy", ["Artist"] = "Ravi Das", ["Lyricist"] = "Gul Rana", ["Year"] = "1994", ["Album"] = "Stars"
+            };
+            foreach (var field in fields)
+            {
+                App.Type(field.Key, field.Value);
+            }
+
             App.Click("Send Request");
 
             App.UntilShown("My Requests\n" + song);
             App.Click("Trending");
             App.UntilShown(song);
+            string email = GuiManager.Instance.UserProfile.Email;
+            string mine = AppFixture.Await<string>(done => ExternalDataManager.Instance.RequestGet(DataTransferURL.MySongRequests + email, done, () => done(null)));
+            Assert.All(new[] { "movieName", "musicDirector", "songArtist", "lyricist", "year", "album" }.Zip(fields.Values),
+                sent => Assert.Contains("\"" + sent.First + "\":\"" + sent.Second + "\"", mine));
+        }
+
+        [Fact]
+        public void MyRequestsListTheFastTrackedFirstThenTheOthersByName()
+        {
+            string last = "Zulu " + AppFixture.Unique(""), first = "Alpha " + AppFixture.Unique("");
+            App.SignUp();
+            UserProfile profile = GuiManager.Instance.UserProfile;
+            foreach (string song in new[] { "Harbour Lights", last, first })
+            {
+                Assert.True(AppFixture.Await<bool>(done => DataManager.Instance.RequestSong(profile, song, song == "Harbour Lights" ? "Jo Silva" : "", "", "", "", "", null, done)));
+            }
+
+            App.Click("Requests");
+            App.UntilShown(last);
+            string shown = App.Shown();
+            Assert.True(shown.IndexOf("Harbour Lights") < shown.IndexOf(first) && shown.IndexOf(first) < shown.IndexOf(last), shown);
         }
 
         [Fact]

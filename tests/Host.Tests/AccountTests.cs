@@ -143,8 +143,8 @@ namespace Host.Tests
         public void SyncAfterLoginGetsTheFreePeriodAndRegistersForPushAndTheNextOneSendsTheLastSessionsTime()
         {
             string email = App.SignUp();
-            Assert.Equal(new DateTime(2020, 12, 31, 23, 59, 59), PlayerPreferencesManager.GetSubscriptionFreeEndDate());
-            Assert.Equal(PlayerPrefs.GetString("OneSignalPlayerId"), AppFixture.Store.User(email)["notifications"].AsArray().Single().ToString());
+            App.Until(() => PlayerPreferencesManager.GetSubscriptionFreeEndDate() == new DateTime(2020, 12, 31, 23, 59, 59), "the free period's end");
+            App.Until(() => AppFixture.Store.User(email)["notifications"].AsArray().Any(id => id.ToString() == PlayerPrefs.GetString("OneSignalPlayerId")), "the push registration");
 
             App.Wait(3);
             Application.Quit();

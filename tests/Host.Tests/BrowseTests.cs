@@ -1,5 +1,7 @@
 using System.Linq;
 using briraTix.Dalnodex.Enum;
+using briraTix.Dalnodex.Events;
+using briraTix.Dalnodex.Events.Models;
 using UnityEngine;
 using UnityEngine.Analytics;
 using Xunit;
@@ -193,7 +195,10 @@ namespace Host.Tests
         [Fact]
         public void ReopenedLanguagesPopupReusesItsPooledButtonsOnce()
         {
+            var languages = new LanguagesSynced();
+            EventBus.Instance.Subscribe(languages);
             App.SignUp();
+            App.Until(() => languages.Came, "the languages");
             App.Click("Search");
             App.Click("Languages");
             App.UntilShown("OK\nAll\nHindi\nEnglish\nTamil");
@@ -207,6 +212,16 @@ namespace Host.Tests
             App.Click("OK");
             App.Until(() => !App.Shows(PanelType.Languages), "the popup closed");
             Assert.Contains("Languages\nEnglish\nHome", App.Shown());
+        }
+
+        private sealed class LanguagesSynced : IEventListener<OnSyncLanguagesFinished>
+        {
+            public bool Came;
+
+            public void HandleEvent(OnSyncLanguagesFinished message)
+            {
+                this.Came = true;
+            }
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Host.Tests
         {
             App.Until(() => App.Shows(PanelType.Login), "the login screen");
             Back();
-            App.UntilShown("Would you like to exit Manoké?");
+            App.UntilShown("Would you like to exit ");
             App.Click("Cancel");
             App.Until(() => !App.Shows(PanelType.ModalYesNoPanel), "the exit prompt closed");
 

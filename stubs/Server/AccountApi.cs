@@ -189,7 +189,7 @@ namespace Server
 
         /// <summary>
         /// After a log-in with the app's version: the newest version the user ran and the one before it,
-        /// and whether a newer version is out.
+        /// and whether a newer version is out; the profile goes out with its photo's full address.
         /// </summary>
         private static JsonNode LoggedIn(Store store, JsonNode user, string version, HttpRequest request)
         {
@@ -202,10 +202,7 @@ namespace Server
                 profile["update_version"] = running < Version.Parse(store.Config("LatestVersion")) ? 1 : 0;
             }
 
-            // A photo kept on this server is listed by its path; the app gets its full address.
-            var result = Profile(user);
-            result["photoURI"] = Str(profile, "photoURI").StartsWith('/') ? BaseUrl(request) + Str(profile, "photoURI") : Str(profile, "photoURI");
-            return result;
+            return Addressed(profile, request);
         }
 
         private static JsonNode Profile(JsonNode user)

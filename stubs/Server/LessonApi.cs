@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -130,11 +129,11 @@ namespace Server
         }
 
         /// <summary>
-        /// The classes of the catalogue; a video kept on this server is listed by its path, the app gets its full address.
+        /// The classes of the catalogue, their videos with full addresses.
         /// </summary>
         private static JsonArray Classes(Store store, HttpRequest request)
         {
-            return JsonNode.Parse(store.List("classes").ToJsonString().Replace("\"/videos/", "\"" + BaseUrl(request) + "/videos/")).AsArray();
+            return Addressed(store.List("classes"), request).AsArray();
         }
 
         /// <summary>

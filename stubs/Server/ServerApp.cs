@@ -136,6 +136,15 @@ namespace Server
         }
 
         /// <summary>
+        /// A copy of the node in which the media kept on this server, listed by their path, carry the full address the
+        /// app fetches them from.
+        /// </summary>
+        public static JsonNode Addressed(JsonNode node, HttpRequest request)
+        {
+            return JsonNode.Parse(node.ToJsonString().Replace("\"/videos/", "\"" + BaseUrl(request) + "/videos/").Replace("\"/images/", "\"" + BaseUrl(request) + "/images/"));
+        }
+
+        /// <summary>
         /// A file of the data folder's media folder (videos, images), as the app's players and image downloads fetch it.
         /// </summary>
         public static IResult Media(Store store, string folder, string name, string type)

@@ -116,10 +116,12 @@ namespace Host.Tests
         public void FacebookUserSignsInOnTheSitePageAndIsLoggedInByItselfOnTheNextStart()
         {
             string opened = null;
-            Application.logMessageReceived += (message, stackTrace, type) => opened = message.StartsWith("Application.OpenURL: ") ? message.Substring(21) : opened;
+            Application.LogCallback opening = (message, stackTrace, type) => opened = message.StartsWith("Application.OpenURL: ") ? message.Substring(21) : opened;
+            Application.logMessageReceived += opening;
             App.Click("Log In");
             App.Click("Log In with Facebook");
             App.Until(() => opened != null, "the site's sign-in page opened");
+            Application.logMessageReceived -= opening;
             string name = AppFixture.Unique("fb");
             using (var browser = new HttpClient())
             {

@@ -70,15 +70,23 @@ namespace Host.Tests
         /// </summary>
         public static void Offline(Action steps)
         {
-            string server = Environment.GetEnvironmentVariable("BRIRATIX_SERVER");
-            Environment.SetEnvironmentVariable("BRIRATIX_SERVER", "http://offline.invalid");
+            With("BRIRATIX_SERVER", "http://offline.invalid", steps);
+        }
+
+        /// <summary>
+        /// Runs the steps with a setting of the app changed, then sets it back.
+        /// </summary>
+        public static void With(string setting, string value, Action steps)
+        {
+            string kept = Environment.GetEnvironmentVariable(setting);
+            Environment.SetEnvironmentVariable(setting, value);
             try
             {
                 steps();
             }
             finally
             {
-                Environment.SetEnvironmentVariable("BRIRATIX_SERVER", server);
+                Environment.SetEnvironmentVariable(setting, kept);
             }
         }
 

@@ -125,9 +125,8 @@ namespace Host.Tests
         public void ProfileGoesThroughTheWeeksWithTheirTopicsClearsTheCacheAndKeepsTheAutoLoginChoice()
         {
             // Clearing the cache empties the song and instrument folders: this runs on a device of its own.
-            string shared = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(shared, AppFixture.Unique("device")));
-            try
+            string device = Path.Combine(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"), AppFixture.Unique("device"));
+            App.With("UNITY_PERSISTENT_DATA_PATH", device, () =>
             {
                 App.Start();
                 string email = App.SignUp();
@@ -157,11 +156,7 @@ namespace Host.Tests
                 App.UntilMainScreen();
                 App.Click("Profile");
                 App.UntilShown("Auto-login\noff");
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", shared);
-            }
+            });
         }
 
         [Fact]

@@ -31,7 +31,7 @@ namespace Component_SongPlayer
         /// <returns>A song, ready for playing with SongPlayer.</returns>
         public static Song FromFile(string path, IEnumerable<Event> extraEvents =  null)
         {
-            using (var stream = System.IO.File.Open(path, System.IO.FileMode.Open))
+            using (var stream = System.IO.File.OpenRead(path))
             {
                 return FromStream(stream, extraEvents);
             }

@@ -287,6 +287,11 @@ namespace Component_SongPlayer
         /// <param name="position">The position, in ticks.</param>
         public void Seek(long position)
         {
+            if (this.song == null)
+            {
+                return;
+            }
+
             // Resets the synth, then replays every earlier event silently so tempo, program, bank
             // and controller state match the target position without sounding notes.
             this.Synth.Reset();

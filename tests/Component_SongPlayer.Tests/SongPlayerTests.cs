@@ -95,11 +95,29 @@ namespace Component_SongPlayer.Tests
             Assert.Equal(false, result);
         }
 
+        [Fact]
+        public void SongLoadsFromAFileThatAnotherProgramHasOpen()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllBytes(path, MakeMidi());
+            using (File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.Equal(4, Song.FromFile(path).TicksPerBeat);
+            }
+
+            File.Delete(path);
+        }
+
+        private static Song MakeSong()
+        {
+            return Song.FromData(MakeMidi());
+        }
+
         /// <summary>
         /// One bar of 4/4 at 4 ticks a beat (16 ticks): channel 1 takes program 1 and volume 50 at tick 0 and
         /// holds note 60 from tick 8 to the end.
         /// </summary>
-        private static Song MakeSong()
+        private static byte[] MakeMidi()
         {
             var events = new MidiEventCollection(0, 4);
             events.AddEvent(new PatchChangeEvent(0, 1, 1), 0);
@@ -109,7 +127,7 @@ namespace Component_SongPlayer.Tests
             events.PrepareForExport();
             var stream = new MemoryStream();
             MidiFile.Export(stream, events);
-            return Song.FromData(stream.ToArray());
+            return stream.ToArray();
         }
 
         private static SongPlayer Load(InstrumentLoader loader)

@@ -256,11 +256,9 @@ public class AppleSignInConnector : MonoBehaviour, IAppleSignInConnector
 
             if (appleIdCredential.FullName != null)
             {
-                // Split() breaks on any whitespace, so "Ana Maria Lopez" gives FirstName "Ana" and
-                // LastName "Maria", and the rest is dropped.
-                string[] __names = appleIdCredential.FullName.ToLocalizedString(PersonNameFormatterStyle.Default).Split();
-                __returnApple.FirstName = __names[0];
-                __returnApple.LastName = __names.Length > 1 ? __names[1] : string.Empty;
+                // The name's own parts, whatever their order in the user's locale.
+                __returnApple.FirstName = appleIdCredential.FullName.GivenName ?? string.Empty;
+                __returnApple.LastName = appleIdCredential.FullName.FamilyName ?? string.Empty;
 
                 PlayerPrefs.SetString(_AppleUserFirstName, __returnApple.FirstName);
                 PlayerPrefs.SetString(_AppleUserLastName, __returnApple.LastName);

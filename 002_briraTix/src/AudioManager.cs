@@ -186,9 +186,10 @@ public class AudioManager : MonoBehaviour
 
         if (clip != null)
         {
-            // Asking again for the playing clip does not restart it unless restart is set;
-            // StopAllCoroutines cancels a fade that would otherwise stop the new track.
-            if (restart || (songSource.clip != clip))
+            // Asking again for the playing clip does not restart it unless restart is set or it is
+            // fading out (its volume below the entry's); StopAllCoroutines cancels a fade that
+            // would otherwise stop the new track.
+            if (restart || (songSource.clip != clip) || (songSource.volume != volume))
             {
                 StopAllCoroutines();
                 songSource.Stop();
@@ -206,10 +207,14 @@ public class AudioManager : MonoBehaviour
 
         if (fadeout)
         {
-            // With fadeout and nothing playing, the callback is never invoked.
+            // With nothing playing there is nothing to fade, so the callback runs at once.
             if (songSource.clip != null && songSource.isPlaying)
             {
                 StartCoroutine(FadeOutCoroutine(callback));
+            }
+            else if (callback != null)
+            {
+                callback();
             }
         }
         else

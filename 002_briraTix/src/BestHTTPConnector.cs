@@ -5,7 +5,8 @@ using BestHTTP;
 
 /// <summary>
 /// Static helpers around BestHTTP: every request uses a 10 s connect and 15 s response timeout
-/// unless overridden, is sent at once, and is returned so the caller can abort it.
+/// unless overridden, is sent at once, and is returned so the caller can abort it (null when the
+/// device is offline and a no-connection callback was told instead).
 /// </summary>
 public class BestHTTPConnector : WebConnector
 {
@@ -51,7 +52,7 @@ public class BestHTTPConnector : WebConnector
     /// </summary>
     public static BestHTTP.HTTPRequest Get(string p_url, Dictionary<string, string> p_dictHeaders, Action<string> p_callbackSuccessFinish, Action<int, string> p_callbackFailed, Action p_callbackNoConnection = null, float? connectionTimeout = null, float? timeout = null)
     {
-        return HandlerRequest(p_url, p_dictHeaders, null, HTTPMethods.Get, p_callbackSuccessFinish, p_callbackFailed, connectionTimeout, timeout);
+        return HandlerRequest(p_url, p_dictHeaders, null, HTTPMethods.Get, p_callbackSuccessFinish, p_callbackFailed, connectionTimeout, timeout, p_callbackNoConnection);
     }
 
     /// <summary>
@@ -75,7 +76,7 @@ public class BestHTTPConnector : WebConnector
     /// </summary>
     public static BestHTTP.HTTPRequest Put(string p_url, Dictionary<string, string> p_dictHeaders, byte[] p_bytes, Action<string> p_callbackSuccessFinish, Action<int, string> p_callbackFailed, Action p_callbackNoConnection = null, float? connectionTimeout = null, float? timeout = null)
     {
-        return HandlerRequest(p_url, p_dictHeaders, p_bytes, HTTPMethods.Put, p_callbackSuccessFinish, p_callbackFailed, connectionTimeout, timeout);
+        return HandlerRequest(p_url, p_dictHeaders, p_bytes, HTTPMethods.Put, p_callbackSuccessFinish, p_callbackFailed, connectionTimeout, timeout, p_callbackNoConnection);
     }
 
     /// <summary>
@@ -91,7 +92,7 @@ public class BestHTTPConnector : WebConnector
     /// </summary>
     public static BestHTTP.HTTPRequest Delete(string p_url, Dictionary<string, string> p_dictHeaders, Action<string> p_callbackSuccessFinish, Action<int, string> p_callbackFailed, Action p_callbackNoConnection = null, float? connectionTimeout = null, float? timeout = null)
     {
-        return HandlerRequest(p_url, p_dictHeaders, null, HTTPMethods.Delete, p_callbackSuccessFinish, p_callbackFailed, connectionTimeout, timeout);
+        return HandlerRequest(p_url, p_dictHeaders, null, HTTPMethods.Delete, p_callbackSuccessFinish, p_callbackFailed, connectionTimeout, timeout, p_callbackNoConnection);
     }
 
     #endregion
@@ -217,8 +218,15 @@ public class BestHTTPConnector : WebConnector
     /// Reports the raw HTTP status and body instead of an error code, so a status like 404 reaches
     /// the caller as (404, body).
     /// </summary>
-    static BestHTTP.HTTPRequest HandlerRequest(string p_url, Dictionary<string, string> p_fields, byte[] p_rawData, HTTPMethods p_methodType, Action<string> p_callbackSuccessFinish, Action<int, string> p_callbackFailed = null, float? connectionTimeout = null, float? timeout = null)
+    static BestHTTP.HTTPRequest HandlerRequest(string p_url, Dictionary<string, string> p_fields, byte[] p_rawData, HTTPMethods p_methodType, Action<string> p_callbackSuccessFinish, Action<int, string> p_callbackFailed = null, float? connectionTimeout = null, float? timeout = null, Action p_callbackNoConnection = null)
     {
+        // Without a connection the no-connection callback is told instead, and nothing is sent.
+        if (p_callbackNoConnection != null && !HaveInternetConnection())
+        {
+            p_callbackNoConnection();
+            return null;
+        }
+
         HTTPRequest request = new HTTPRequest(new System.Uri(p_url), p_methodType, (p_originalRequest, p_response) =>
         {
             if (p_response != null && p_response.IsSuccess)

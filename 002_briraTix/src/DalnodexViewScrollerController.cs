@@ -86,8 +86,6 @@ public class DalnodexViewScrollerController : MonoBehaviour, IEnhancedScrollerDe
         // hook.
         scroller.Delegate = this;
         scroller.cellViewWillRecycle = CellWillRecycle;
-        // Cleared because GetCellView adds each view again as it is shown.
-        this.CurrentDisplayObjects.Clear();
         this.listOfCurrentDisplayDatas = listObjectData;
         // With keepPosition false, LOAD scrolls back to the start.
         float previousPosition = 0;
@@ -99,6 +97,8 @@ public class DalnodexViewScrollerController : MonoBehaviour, IEnhancedScrollerDe
         switch (updateMode)
         {
             case UpdateMode.LOAD:
+                // Cleared because GetCellView adds each view again as it is shown.
+                this.CurrentDisplayObjects.Clear();
                 this.scroller.ReloadData();
                 this.scroller.ScrollPosition = previousPosition;
                 break;

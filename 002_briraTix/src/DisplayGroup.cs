@@ -84,9 +84,8 @@ public class DisplayGroup : IDisplayData
 	/// <param name="displayRegionType">Display region type.</param>
 	public void Initialize(string parentList, string listName, int orderInDisplay = 0, Action<Action<bool>> downloadAction = null, int numberOfItemsToShow =0, DisplayGroupRepresentationInParentType objectRepresentationType = DisplayGroupRepresentationInParentType.HIDDEN, DisplayRegionType displayRegionType = DisplayRegionType.BODY, DisplayGroupInternetMode internetMode = DisplayGroupInternetMode.ONLINE, string textDisplayedWhenEmpty = null)
 	{
-		// Delegates to the list overload with the single parent wrapped in a new list;
-		// internetMode is not forwarded, so this overload always initializes as ONLINE.
-		Initialize(new List<string>() { parentList }, listName, orderInDisplay, downloadAction, numberOfItemsToShow, objectRepresentationType, displayRegionType, DisplayGroupInternetMode.ONLINE, textDisplayedWhenEmpty);
+		// Delegates to the list overload with the single parent wrapped in a new list.
+		Initialize(new List<string>() { parentList }, listName, orderInDisplay, downloadAction, numberOfItemsToShow, objectRepresentationType, displayRegionType, internetMode, textDisplayedWhenEmpty);
 	}
 
 	/// <summary>
@@ -112,9 +111,7 @@ public class DisplayGroup : IDisplayData
 		StartNumberOfObjectsToShow = numberOfItemsToShow;
 		OnDownloadData = downloadAction;
 		ParentRegion = displayRegionType;
-		// The textDisplayedWhenEmpty argument is not applied; TextDisplayedWhenEmpty is always
-		// reset to null here.
-		TextDisplayedWhenEmpty = null;
+		TextDisplayedWhenEmpty = textDisplayedWhenEmpty;
 		this.DisplayGroupInternetMode = internetMode;
 		// Offline groups start disabled; only ONLINE mode leaves Enabled true.
 		this.Enabled = internetMode == DisplayGroupInternetMode.ONLINE;

@@ -136,8 +136,8 @@ public static class DisplayObjectCreator
 				returningDisplayObject = PoolManager.instance.Spawn(PoolManager.PoolType.USER_SONG_DISPLAY).GetComponent<DisplayObject>();
 				break;
 			case DisplayObjectType.SONG_INFO:
-				// Always the normal song prefab here, even for large songs, unlike GetPrefab.
-				returningDisplayObject = PoolManager.instance.Spawn(PoolManager.PoolType.SONG_INFO_DISPLAY).GetComponent<DisplayObject>();
+				// Songs marked ShouldDisplayLarge get the XL prefab, as in GetPrefab.
+				returningDisplayObject = PoolManager.instance.Spawn(((SongInfo)displayData).ShouldDisplayLarge ? PoolManager.PoolType.SONG_INFO_DISPLAY_LARGE : PoolManager.PoolType.SONG_INFO_DISPLAY).GetComponent<DisplayObject>();
 				break;
 			case DisplayObjectType.VIDEO_DISPLAY:
 				returningDisplayObject = PoolManager.instance.Spawn(PoolManager.PoolType.VIDEO).GetComponent<DisplayObject>();
@@ -175,11 +175,10 @@ public static class DisplayObjectCreator
 				}
 				HeaderDisplayGroup.AxisType axis = group.DisplayAxisType;
 				
-				// Only horizontal or vertical is chosen here; the size type is not checked, unlike
-				// GetPrefab.
+				// As in GetPrefab, only horizontal headers have a large variant.
 				if (axis == HeaderDisplayGroup.AxisType.HORIZONTAL)
 				{
-					returningDisplayObject = PoolManager.instance.Spawn(PoolManager.PoolType.HORIZONTAL_HEADER_DISPLAY).GetComponent<DisplayObject>();
+					returningDisplayObject = PoolManager.instance.Spawn(group.DisplaySizeType == HeaderDisplayGroup.SizeType.SMALL ? PoolManager.PoolType.HORIZONTAL_HEADER_DISPLAY : PoolManager.PoolType.HORIZONTAL_HEADER_DISPLAY_LARGE).GetComponent<DisplayObject>();
 				}
 				else
 				{
@@ -258,8 +257,8 @@ public static class DisplayObjectCreator
 
 	private static bool IsSongLanguageEnabled(string songLanguage, string[] languagesToDisplay)
 	{
-		// "All" enables every language; languagesToDisplay must not be null, or this throws.
-		if(languagesToDisplay.Contains("All")) return true;
+		// "All", or no list at all (the filter's default), enables every language.
+		if(languagesToDisplay == null || languagesToDisplay.Contains("All")) return true;
 		return languagesToDisplay.Contains(songLanguage);
 	}
 

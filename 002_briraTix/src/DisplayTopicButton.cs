@@ -55,7 +55,7 @@ public class DisplayTopicButton : DisplayObject
 
 	public override void Recycle()
 	{
-		base.ClearData();
+		ClearData();
 		PoolManager.instance.Recycle(PoolManager.PoolType.TOPIC_DISPLAY_BUTTON, gameObject);
 	}
 

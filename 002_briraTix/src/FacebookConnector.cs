@@ -292,8 +292,8 @@ public class FacebookConnector : HttpConnector
 							string str = (string)jsonData2["facebook_id"];
 							if (p_onPoolingFinishCallback != null)
 							{
-								p_onPoolingFinishCallback(JsonUtility.FromJson<FacebookConnector.FacebookUser>(jsonData2.ToJson()));
 								__continuePooling = false;
+								p_onPoolingFinishCallback(JsonUtility.FromJson<FacebookConnector.FacebookUser>(jsonData2.ToJson()));
 							}
 						}
 						catch

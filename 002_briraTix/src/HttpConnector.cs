@@ -23,7 +23,7 @@ public class HttpConnector : MonoBehaviour
 
 	public static HttpRequestResult UnityWebRequestToHttpRequest(UnityWebRequest p_unityWebRequest)
 	{
-		return new HttpRequestResult(p_unityWebRequest.isNetworkError, p_unityWebRequest.error, p_unityWebRequest.downloadHandler.text, 200L);
+		return new HttpRequestResult(p_unityWebRequest.isNetworkError || p_unityWebRequest.isHttpError, p_unityWebRequest.error, p_unityWebRequest.downloadHandler?.text, p_unityWebRequest.responseCode);
 	}
 
 	protected void Get(string p_url, Action<HttpRequestResult> p_callbackFinish)
@@ -35,6 +35,7 @@ public class HttpConnector : MonoBehaviour
 		else
 		{
 			Debug.Log("Error: No internet connection available!");
+			p_callbackFinish?.Invoke(new HttpRequestResult(true, "No internet connection available!", null, 0L));
 		}
 	}
 
@@ -47,6 +48,7 @@ public class HttpConnector : MonoBehaviour
 		else
 		{
 			Debug.Log("Error: No internet connection available!");
+			p_callbackFinish?.Invoke(new HttpRequestResult(true, "No internet connection available!", null, 0L));
 		}
 	}
 
@@ -59,6 +61,7 @@ public class HttpConnector : MonoBehaviour
 		else
 		{
 			Debug.Log("Error: No internet connection available!");
+			p_callbackFinish?.Invoke(new HttpRequestResult(true, "No internet connection available!", null, 0L));
 		}
 	}
 
@@ -71,6 +74,7 @@ public class HttpConnector : MonoBehaviour
 		else
 		{
 			Debug.Log("Error: No internet connection available!");
+			p_callbackFinish?.Invoke(new HttpRequestResult(true, "No internet connection available!", null, 0L));
 		}
 	}
 

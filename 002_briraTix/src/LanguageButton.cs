@@ -52,7 +52,7 @@ public class LanguageButton : MonoBehaviour
 				ButtonState = ButtonStateType.SELECTED;
 			}
 
-			LanguageSelected.gameObject.SetActive(ButtonState == ButtonStateType.SELECTED);
+			UpdateGraphicsForState();
 
 			if (onSelected != null)
 			{

@@ -120,6 +120,8 @@ public class LoginPage : LoginSlidingPage
                   }
               }
           };
+        // Removing before adding keeps one subscription when a login ends with no result event.
+        DataManager.Instance.OnFindInternetDown -= HandleInternetDown;
         DataManager.Instance.OnFindInternetDown += HandleInternetDown;
         MonoBehaviourSingleton<GuiManager>.Instance.ResetInternetLoopAndSetInterval(3f);
         Blocker.Instance.Show("Signing in");

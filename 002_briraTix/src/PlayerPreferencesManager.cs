@@ -338,9 +338,8 @@ public static class PlayerPreferencesManager
     }
 
     /// <summary>
-    /// Returns the count from before the increment when the key exists, but returns 1 on the very
-    /// first play. So the first and second plays both return 1. Nothing is saved to disk here; this
-    /// relies on a later Save.
+    /// Returns the count after the increment, so the first play returns 1 and the second 2. Nothing
+    /// is saved to disk here; this relies on a later Save.
     /// </summary>
     public static int IncrementSongIDPlayCount(string songID)
     {
@@ -349,7 +348,7 @@ public static class PlayerPreferencesManager
         {
             var songsPlayCount = PlayerPrefs.GetInt(key);
             PlayerPrefs.SetInt(key, songsPlayCount + 1);
-            return songsPlayCount;
+            return songsPlayCount + 1;
         }
         else
         {
@@ -596,11 +595,11 @@ public static class PlayerPreferencesManager
             // On a new entry this adds to the default of 0, while an existing entry has its total
             // overwritten below. Callers should pass the running total, not a delta.
             playSession.totalPracticeTime += p_sessionTime;
-            playSession.playedFullSong = p_playedFullSong;
             Debug.Log( $"Session Empty: {playSession.totalPracticeTime} {playSession.playAlongTime} playedFullSong {p_playedFullSong.ToString()}" );
-            // Copies the live playback flags onto the new entry. This requires
-            // PlaybackAnalyticsManager.Instance to exist, or it throws.
+            // Copies the live playback flags onto the new entry, then the caller's own flag. This
+            // requires PlaybackAnalyticsManager.Instance to exist, or it throws.
             SetAnalyticData(playSession);
+            playSession.playedFullSong = p_playedFullSong;
             sessionsData.ListOfStoredSessions.Add(playSession);
         }
         else

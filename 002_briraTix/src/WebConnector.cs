@@ -9,7 +9,7 @@ public class WebConnector
 		bool result;
 		try
 		{
-			Dns.GetHostEntry("www.google.com");
+			Dns.GetHostEntry(EnvironmentVariables.ConnectivityHost);
 			result = true;
 		}
 		catch (Exception ex)

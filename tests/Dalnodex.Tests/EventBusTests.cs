@@ -43,5 +43,31 @@ namespace Dalnodex.Tests
 
             Assert.Empty(listener.Received);
         }
+
+        [Fact]
+        public void ListenerThatUnsubscribesWhileHandlingLeavesTheOthersTheirEvent()
+        {
+            var leaving = new LeavingListener();
+            var staying = new SpeedListener();
+            EventBus.Instance.Subscribe(leaving);
+            EventBus.Instance.Subscribe(staying);
+
+            EventBus.Instance.PostEvent(new OnSpeedChanged());
+            EventBus.Instance.PostEvent(new OnSpeedChanged());
+
+            Assert.Equal(1, leaving.Handled);
+            Assert.Equal(2, staying.Received.Count);
+        }
+
+        private class LeavingListener : IEventListener<OnSpeedChanged>
+        {
+            public int Handled;
+
+            public void HandleEvent(OnSpeedChanged message)
+            {
+                this.Handled++;
+                EventBus.Instance.Unsubscribe(this);
+            }
+        }
     }
 }

@@ -103,6 +103,40 @@ namespace Dalnodex.Tests
         }
 
         [Fact]
+        public void SaveAfterAFailedStatementIsKeptForTheNextStart()
+        {
+            string persistent = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
+            try
+            {
+                Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(persistent, AppFixture.Unique("failed")));
+                var manager = new DataManager();
+                var failing = new FailingDao();
+                failing.SetDBConnection(LocalConnector.Instance.GetConnection());
+
+                failing.Save();
+                manager.userProfileDao.SaveProfile(new UserProfile { Email = "ann@mail.example", FirstName = "Ann" });
+                LocalConnector.Instance.GetConnection().Close();
+
+                Assert.Equal("Ann", new DataManager().GetLocallyRegisteredUserProfile("ann@mail.example")?.FirstName);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", persistent);
+            }
+        }
+
+        /// <summary>
+        /// Saves into a table the database does not have, so the statement fails inside its transaction.
+        /// </summary>
+        private class FailingDao : BaseDAO
+        {
+            public void Save()
+            {
+                PerformNonQueryTransaction(() => AddStatement("INSERT INTO no_such_table (id) VALUES (@0)", 1));
+            }
+        }
+
+        [Fact]
         public void BundledDatabaseIsCopiedOnFirstRunAndReplacesAStaleCopy()
         {
             string persistent = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");

@@ -1,7 +1,9 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using briraTix.Dalnodex.Enum;
 using briraTix.Dalnodex.Events;
 using briraTix.Dalnodex.Events.Models;
+using Dalnodex.Tests;
 using UnityEngine;
 using UnityEngine.Analytics;
 using Xunit;
@@ -48,6 +50,25 @@ namespace Host.Tests
         }
 
         [Fact]
+        public void AlbumWithNoTracksYetOpensWithItsDetails()
+        {
+            JsonArray albums = AppFixture.Store.List("albums");
+            JsonNode album = JsonNode.Parse("{\"id\": 9, \"artist\": \"Nila Das\", \"albumName\": \"Quiet Hours\", \"year\": \"2026\", \"datAdded\": \"2026-12-01 10:00:00\", \"language\": \"English\"}");
+            albums.Add(album);
+            try
+            {
+                App.SignUp();
+                App.UntilShown("Quiet Hours");
+                App.Click("Quiet Hours Nila Das");
+                App.UntilShown("Quiet Hours\nBack\n2026\nQuiet Hours\nNila Das");
+            }
+            finally
+            {
+                albums.Remove(album);
+            }
+        }
+
+        [Fact]
         public void SearchFindsSongsAndAlbumsAndFiltersThemByLanguage()
         {
             App.SignUp();
@@ -64,6 +85,18 @@ namespace Host.Tests
             Assert.DoesNotContain("Song Names", App.Shown());
             Assert.Contains("Albums\nCity Lights\nThe Harbour Band", App.Shown());
             Assert.DoesNotContain("Raga Mornings", App.Shown());
+
+            // A sync brings the languages back with All selected while the search is hidden; the results follow.
+            var languages = new LanguagesSynced();
+            EventBus.Instance.Subscribe(languages);
+            App.Click("Home");
+            App.Click("Profile");
+            App.Click("Sync");
+            App.Until(() => languages.Came, "the languages");
+            App.Click("Back");
+            App.Click("Search");
+            App.UntilShown("Results for All languages");
+            Assert.Contains("Albums\nRaga Mornings\nAsha Verma\nCity Lights", App.Shown());
         }
 
         [Fact]

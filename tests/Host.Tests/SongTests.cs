@@ -10,6 +10,7 @@ using briraTix.Dalnodex.Ui;
 using Component_MnkPlayer;
 using Dalnodex.Tests;
 using UnityEngine;
+using UnityEngine.Analytics;
 using Xunit;
 
 namespace Host.Tests
@@ -72,6 +73,13 @@ namespace Host.Tests
             App.Click("Library");
             App.Click("Recently Played");
             App.UntilShown("Recently Played\nShop Jingle");
+
+            // Opening another song ends the listen to this one, with the minutes since it was opened.
+            App.Click("Home");
+            App.OpenSong("Morning Raga", "Asha Verma");
+            IDictionary<string, object> listen = Analytics.Events.Last(e => e.Key == "listen").Value;
+            Assert.Equal("5", listen["identifier"]);
+            Assert.True((float)listen["current"] > 0 && (float)listen["cumulative"] > 0);
         }
 
         [Fact]

@@ -3,7 +3,6 @@
 // unsupported, and a manager made anyway answers every call with an error, delivered on its Update pump.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using AppleAuth.Enums;
 using AppleAuth.Interfaces;
 
@@ -31,15 +30,6 @@ namespace AppleAuth.Enums
         None = 0,
         IncludeFullName = 1,
         IncludeEmail = 2
-    }
-
-    public enum PersonNameFormatterStyle
-    {
-        Default,
-        Short,
-        Medium,
-        Long,
-        Abbreviated
     }
 }
 
@@ -96,14 +86,6 @@ namespace AppleAuth.Extensions
         public static AuthorizationErrorCode GetAuthorizationErrorCode(this IAppleError error)
         {
             return Enum.IsDefined(typeof(AuthorizationErrorCode), error.Code) ? (AuthorizationErrorCode)error.Code : AuthorizationErrorCode.Unknown;
-        }
-    }
-
-    public static class PersonNameExtensions
-    {
-        public static string ToLocalizedString(this IPersonName personName, PersonNameFormatterStyle style = PersonNameFormatterStyle.Default, bool usePhoneticRepresentation = false)
-        {
-            return string.Join(" ", new[] { personName.GivenName, personName.FamilyName }.Where(n => !string.IsNullOrEmpty(n)));
         }
     }
 }

@@ -9,6 +9,8 @@ public class OneSignal : MonoBehaviour
 {
     public delegate void NotificationOpened(OSNotificationOpenedResult result);
 
+    public delegate void IdsAvailableCallback(string playerID, string pushToken);
+
     public enum OSInFocusDisplayOption
     {
         None,
@@ -20,6 +22,8 @@ public class OneSignal : MonoBehaviour
 
     private static NotificationOpened opened;
 
+    private static IdsAvailableCallback idsAvailable;
+
     public static OSInFocusDisplayOption inFocusDisplayType { get; set; } = OSInFocusDisplayOption.InAppAlert;
 
     public static UnityBuilder StartInit(string appID, string googleProjectNumber = null)
@@ -27,9 +31,23 @@ public class OneSignal : MonoBehaviour
         return new UnityBuilder();
     }
 
-    public static OSPermissionSubscriptionState GetPermissionSubscriptionState()
+    /// <summary>
+    /// Hands the player id over once this install has one: at once if init has given it, else when init does.
+    /// </summary>
+    public static void IdsAvailable(IdsAvailableCallback inIdsAvailableDelegate)
     {
-        return new OSPermissionSubscriptionState { subscriptionStatus = new OSSubscriptionState { userId = PlayerPrefs.GetString(PlayerIdKey, null) } };
+        idsAvailable = inIdsAvailableDelegate;
+        if (PlayerPrefs.HasKey(PlayerIdKey))
+        {
+            GiveIds();
+        }
+    }
+
+    private static void GiveIds()
+    {
+        IdsAvailableCallback callback = idsAvailable;
+        idsAvailable = null;
+        callback?.Invoke(PlayerPrefs.GetString(PlayerIdKey), null);
     }
 
     /// <summary>
@@ -63,6 +81,7 @@ public class OneSignal : MonoBehaviour
             {
                 PlayerPrefs.SetString(PlayerIdKey, Guid.NewGuid().ToString());
                 PlayerPrefs.Save();
+                GiveIds();
             }
         }
     }
@@ -92,18 +111,6 @@ public class OSNotificationPayload
     public string body;
 
     public Dictionary<string, object> additionalData;
-}
-
-public class OSPermissionSubscriptionState
-{
-    public OSSubscriptionState subscriptionStatus;
-}
-
-public class OSSubscriptionState
-{
-    public string userId;
-
-    public string pushToken;
 }
 
 namespace OneSignalPush.MiniJSON

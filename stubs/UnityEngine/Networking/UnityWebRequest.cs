@@ -34,6 +34,8 @@ namespace UnityEngine.Networking
 
         public bool isNetworkError { get; private set; }
 
+        public bool isHttpError { get; private set; }
+
         public static UnityWebRequest Get(string uri)
         {
             return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandler() };
@@ -98,6 +100,7 @@ namespace UnityEngine.Networking
                             this.downloadHandler.data = data;
                         }
 
+                        this.isHttpError = !reply.IsSuccessStatusCode;
                         this.error = reply.IsSuccessStatusCode ? null : "HTTP/1.1 " + this.responseCode + " " + reply.ReasonPhrase;
                     }
                 }

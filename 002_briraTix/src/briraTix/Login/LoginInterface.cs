@@ -69,11 +69,11 @@ namespace briraTix.Login
                             loginData = p_loginData;
                             PlayerPreferencesManager.LastLoginSocialNetwork = SocialNetwork.NONE;
                         }
-                        onLoginComplete(p_results, MonoBehaviourSingleton<GuiManager>.Instance.UserProfile, p_loginData);
+                        onLoginComplete?.Invoke(p_results, MonoBehaviourSingleton<GuiManager>.Instance.UserProfile, p_loginData);
                     });
                 }
                 else
-                    onLoginComplete(LoginResults.Failure, MonoBehaviourSingleton<GuiManager>.Instance.UserProfile, new LoginData { Email = p_newEmail });
+                    onLoginComplete?.Invoke(LoginResults.Failure, MonoBehaviourSingleton<GuiManager>.Instance.UserProfile, new LoginData { Email = p_newEmail });
             });
         }
         public void OfflineLogin(LoginData p_loginData, Action<LoginResults, UserProfile, LoginData> onLoginComplete = null)
@@ -81,11 +81,11 @@ namespace briraTix.Login
             UserProfileFC.Instance.Get(AutoLoginData.LastEmailUsed, (UserProfile foundProfile) =>
             {
                 MonoBehaviourSingleton<GuiManager>.Instance.UserProfile = foundProfile;
-                onLoginComplete(LoginResults.Success, MonoBehaviourSingleton<GuiManager>.Instance.UserProfile, p_loginData);
+                onLoginComplete?.Invoke(LoginResults.Success, MonoBehaviourSingleton<GuiManager>.Instance.UserProfile, p_loginData);
             }
             , (bool success) =>
             {
-                onLoginComplete(LoginResults.Failure, null, p_loginData);
+                onLoginComplete?.Invoke(LoginResults.Failure, null, p_loginData);
             });
         }
         public void AutoLogin(LoginData p_loginData, Action<LoginResults, UserProfile, LoginData> onLoginComplete = null)
@@ -95,12 +95,12 @@ namespace briraTix.Login
                 if(p_loginSucess)
                 {
                     MonoBehaviourSingleton<GuiManager>.Instance.UserProfile = p_userProfile;
-                    onLoginComplete(LoginResults.Success, MonoBehaviourSingleton<GuiManager>.Instance.UserProfile, p_loginData);
+                    onLoginComplete?.Invoke(LoginResults.Success, MonoBehaviourSingleton<GuiManager>.Instance.UserProfile, p_loginData);
                 }
                 else
                 {
                     UnityEngine.Debug.LogError("Email Login OnFailure");
-                    onLoginComplete(LoginResults.Failure, null, p_loginData);
+                    onLoginComplete?.Invoke(LoginResults.Failure, null, p_loginData);
                 }
               
             };
@@ -259,7 +259,7 @@ namespace briraTix.Login
                     {
                         UnityEngine.Debug.Log("apple Sign In Failure");
                         MonoBehaviourSingleton<Blocker>.Instance.Hide();
-                        onLoginComplete(LoginResults.PlatformNotSupported, null, p_loginData);
+                        onLoginComplete?.Invoke(LoginResults.PlatformNotSupported, null, p_loginData);
                     }
 
                 });

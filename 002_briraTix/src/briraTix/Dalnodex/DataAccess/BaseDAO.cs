@@ -24,7 +24,7 @@ namespace briraTix.Dalnodex.DataAccess
 
         /// <summary>
         /// The action is expected to fill in the shared dbCommand; the transaction commits only
-        /// when it changes at least one row and rolls back when it changes none.
+        /// when it changes at least one row, and rolls back when it changes none or fails.
         /// </summary>
         protected void PerformNonQueryTransaction(Action transactionAction, Action<SqliteException> exceptionAction = null)
         {
@@ -61,6 +61,8 @@ namespace briraTix.Dalnodex.DataAccess
                 }
                 finally
                 {
+                    // Disposing a transaction that was not committed rolls it back.
+                    dbTransaction?.Dispose();
                     dbCommand.Dispose();
                 }
             }

@@ -1498,7 +1498,13 @@ namespace briraTix.Dalnodex.DataAccess {
 				}
 			};
 
-			ExternalDataManager.Instance.RequestPost (DataTransferURL.AddToHistory, raw, null, callBackFailed);
+			Action<string> callBackSuccess = (response) => {
+				if(onFinishedCallback != null) {
+					onFinishedCallback(true);
+				}
+			};
+
+			ExternalDataManager.Instance.RequestPost (DataTransferURL.AddToHistory, raw, callBackSuccess, callBackFailed);
 		}
 
 		#region MNK/MIDI download
@@ -1864,13 +1870,10 @@ namespace briraTix.Dalnodex.DataAccess {
 						if(currentTrack!=null)
 						retVal.Add(currentTrack);
 					}
-
-					if(finishCallback!=null)
-					finishCallback(groupID, true, retVal);
-
 				}
 
-
+				if(finishCallback!=null)
+				finishCallback(groupID, true, retVal);
 			};
 
 			Action callBackFailed = () => {

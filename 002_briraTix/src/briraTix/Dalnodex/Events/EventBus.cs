@@ -94,8 +94,9 @@ namespace briraTix.Dalnodex.Events
                 return;
             }
 
-            // Listeners run synchronously, in subscription order.
-            listeners [typeof(TEvent)].ForEach (l => (l as IEventListener<TEvent>).HandleEvent (message));
+            // Listeners run synchronously, in subscription order, over a copy of the list, so a
+            // listener may subscribe or unsubscribe while it handles the event.
+            listeners [typeof(TEvent)].ToList ().ForEach (l => (l as IEventListener<TEvent>).HandleEvent (message));
         }
     }
 }

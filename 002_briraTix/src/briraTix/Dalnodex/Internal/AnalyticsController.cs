@@ -29,6 +29,7 @@ namespace briraTix.Dalnodex.Internal {
         private int SongCountBeforeSelect;
 
         private string CurrentlyListeningToSongId = String.Empty;
+        private DateTime ListeningStartTime;
         private TimeSpan CurrentTimeSpan;
 
         public AnalyticsController() {
@@ -118,13 +119,15 @@ namespace briraTix.Dalnodex.Internal {
             // A listen finish is reported only when switching to a different song. Reloading the
             // same song, or loading the first one, sends nothing.
             if (!String.IsNullOrEmpty(CurrentlyListeningToSongId) && CurrentlyListeningToSongId != userSong.SongInfo.ServerGUID) {
-                // The listen time is looked up for the new song's GUID while the ID sent is the
-                // previous song's. CurrentTimeSpan is never assigned in this class, so it stays
-                // zero here.
-                briraTix.Dalnodex.DalnodexAnalytics.AnalyticsManager.Instance.ListenFinishLength(CurrentlyListeningToSongId, (float)CurrentTimeSpan.TotalMinutes, PlayerPreferencesManager.TimeListeningToSong(userSong.SongInfo.ServerGUID));
+                // The previous song's time since it was loaded is added to its total, and both are
+                // sent with its ID.
+                CurrentTimeSpan = DateTime.Now - ListeningStartTime;
+                PlayerPreferencesManager.AddTimeListeningToSong(CurrentlyListeningToSongId, (float)CurrentTimeSpan.TotalMinutes);
+                briraTix.Dalnodex.DalnodexAnalytics.AnalyticsManager.Instance.ListenFinishLength(CurrentlyListeningToSongId, (float)CurrentTimeSpan.TotalMinutes, PlayerPreferencesManager.TimeListeningToSong(CurrentlyListeningToSongId));
             }
 
             CurrentlyListeningToSongId = userSong.SongInfo.ServerGUID;
+            ListeningStartTime = DateTime.Now;
         }
 
         public void StartLogin() {

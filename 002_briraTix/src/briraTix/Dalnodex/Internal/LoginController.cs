@@ -239,10 +239,8 @@ namespace briraTix.Dalnodex.Internal
                 case LoginResults.NewUser:
                     {
                         // show create a user panel
-                        OnNewUserRequest.WhichSocialNetwork = SocialNetwork.NONE;
-                        // The new-user panel gets no network and no profile here, whichever path
-                        // led to it.
-                        OnNewUserRequest.UserProfile = null;
+                        OnNewUserRequest.WhichSocialNetwork = loginData.SocialNetwork;
+                        OnNewUserRequest.UserProfile = userData;
 
                         PostEvent(OnNewUserRequest);
 

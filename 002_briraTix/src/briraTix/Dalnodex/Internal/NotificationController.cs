@@ -45,10 +45,9 @@ namespace briraTix.Dalnodex.Internal
                 Settings(new Dictionary<string, bool>() { { "kOSSettingsAutoPrompt", true }, { "kOSSettingsInAppLaunchURL", false } }).EndInit();
             OneSignal.inFocusDisplayType = OneSignal.OSInFocusDisplayOption.Notification;
 
-            // Ids are read once, right after init; a subscription that arrives later does not
-            // update currentUserID here.
-            OSPermissionSubscriptionState states = OneSignal.GetPermissionSubscriptionState();
-            IdsAvailable(states.subscriptionStatus.userId, states.subscriptionStatus.pushToken);
+            // The ids are handed over once the push subscription has them, which on a first
+            // launch may be after init returns.
+            OneSignal.IdsAvailable(this.IdsAvailable);
         }
 
         //==============================================

@@ -87,8 +87,6 @@ namespace briraTix.Dalnodex.Internal
                    PostEvent(new OnSendTabData { TabData = success ? new TabDisplayData { UserSong = userSong } : null });
                    Debug.Log("Finished loading song!");
                });
-
-                Blocker.Instance.Hide();
             });
 
         }

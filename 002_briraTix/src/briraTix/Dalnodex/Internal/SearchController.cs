@@ -62,10 +62,12 @@ namespace briraTix.Dalnodex.Internal
                             =>
                         {
                             ModalProgressPanel.Hide();
-                            // The blocker is shown again once the panel closes. On success it
-                            // stays up here, and the completion callback is left to hide it, as
-                            // RequestTabFromServer does.
-                            Blocker.Instance.Show(null, null);
+                            // The blocker is shown again once the panel closes, for a completion
+                            // callback to hide on success, as RequestTabFromServer does.
+                            if (p_onTabPurchaseComplete != null)
+                            {
+                                Blocker.Instance.Show(null, null);
+                            }
                             if (downloadMIDIsuccess == DisplayableMessage.None)
                             {
                                 // The stored LocalFilePath is the encrypted path, never the

@@ -60,7 +60,7 @@ namespace briraTix.Dalnodex.Models
 
         public override string ToString ()
         {
-            return string.Format (ToStringString, SongName, MusicDirector, Album, RequestCount, CurrentUserRequested, SongRequestID, ServerGUID, DateFullfilled, DateRequested);
+            return string.Format (ToStringString, SongName, SongArtist, Album, RequestCount, CurrentUserRequested, SongRequestID, ServerGUID, DateFullfilled, DateRequested);
         }
 
         public DisplayObjectType GetDisplayType ()

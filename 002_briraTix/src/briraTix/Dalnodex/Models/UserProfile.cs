@@ -148,7 +148,7 @@ namespace briraTix.Dalnodex.Models
 
 		public override int GetHashCode()
 		{
-			return new { this.ProfileGuid, this.UserName, this.FirstName, this.LastName, this.Email }.GetHashCode();
+			return new { this.Email }.GetHashCode();
 		}
 
 		public string NewestVersion;

@@ -62,11 +62,11 @@ namespace briraTix.Dalnodex.Models
 
 		/// <summary>
 		/// Hash and equality both key on SongInfo.ServerGUID, so songs with the same GUID collapse
-		/// in sets and dictionaries. SongInfo must be set.
+		/// in sets and dictionaries; a song with no GUID yet hashes as 0. SongInfo must be set.
 		/// </summary>
 		public override int GetHashCode ()
 		{
-			return SongInfo.ServerGUID.GetHashCode ();
+			return SongInfo.ServerGUID == null ? 0 : SongInfo.ServerGUID.GetHashCode ();
 		}
 
 		#region IEquatable implementation

@@ -20,25 +20,28 @@ namespace briraTix.Dalnodex.Ui
         {
             base.Open();
             
-            // With no open animation name, interactable is never set to true here.
+            // With no open animation name, the panel is interactable at once.
             if (!string.IsNullOrEmpty(OpenAnimationNameString))
                 PlayAnimation(OpenAnimationNameString, () =>
                 {
                     CanvasGroupComponent.interactable = true;
                 });
+            else
+                CanvasGroupComponent.interactable = true;
         }
 
         public override void Close()
         {
             CanvasGroupComponent.interactable = false;
             
-            // With no close animation name, base.Close is never called, so the panel stays open
-            // but non-interactable.
+            // With no close animation name, the panel closes at once.
             if (!string.IsNullOrEmpty(CloseAnimationNameString))
                 PlayAnimation(CloseAnimationNameString, () =>
                 {
                     base.Close();
                 });
+            else
+                base.Close();
         }
         
         void PlayAnimation(string p_animationName, Action p_onCompleteAnimation = null)

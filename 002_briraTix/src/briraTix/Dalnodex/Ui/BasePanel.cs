@@ -59,10 +59,10 @@ namespace briraTix.Dalnodex.Ui
 		private void ActivateGameObject(bool active)
 		{
 			gameObject.SetActive(active);
-			var panels = gameObject.GetComponentsInChildren<BasePanel>();
-			// Starts at 1 because GetComponentsInChildren returns this panel itself first.
-			// Inactive children are included only when searching from an active object, so on
-			// close the cascade finds the children before this object is hidden.
+			var panels = gameObject.GetComponentsInChildren<BasePanel>(true);
+			// Starts at 1 because GetComponentsInChildren returns this panel itself first. Inactive
+			// children are included, so the cascade finds closed children on open, and every child
+			// once this object is hidden on close.
 			for (int i = 1; i < panels.Length; i++)
 			{
 				if (active)

@@ -43,6 +43,8 @@ namespace briraTix.Dalnodex.Ui
 			contentLabel.text = content;
 			this.confirm = confirm;
 			this.cancel = cancel;
+			// A close still animating is dropped, so its end does not hide this popup.
+			isHiding = false;
 			gameObject.SetActive(true);
 			AudioManager.PlaySFX(Sounds.WindowOpen);
 			GetComponent<Animator>().Play("Open");

@@ -250,9 +250,8 @@ namespace briraTix.Dalnodex.Ui
                     case SearchTypes.GenresTopSongs:
                         GetGroupByID(message.SearchedGenre + HomeDisplayPanel.TopTracks).Enabled = listOfSongInfos.Count > 0;
                         GetGroupByID(message.SearchedGenre + HomeDisplayPanel.SearchGenre).Enabled = listOfSongInfos.Count > 0;
-                        // Top tracks are ordered by DownloadedTimes ascending, so the least
-                        // downloaded song comes first.
-                        HandleFinishedDownloadingGroupData(message.SearchedGenre + TopTracks, listOfSongInfos.OrderBy(s => s.DownloadedTimes).Cast<IDisplayData>().ToList());
+                        // Top tracks are ordered by DownloadedTimes, the most downloaded first.
+                        HandleFinishedDownloadingGroupData(message.SearchedGenre + TopTracks, listOfSongInfos.OrderByDescending(s => s.DownloadedTimes).Cast<IDisplayData>().ToList());
 
                         if (listOfSongInfos.Count <= 0)
                         {

@@ -56,7 +56,7 @@ namespace briraTix.Dalnodex.Ui
                 LibraryEntryButton entry = entries[0];
                 entries.Remove(entry);
 
-                DestroyImmediate(entry);
+                DestroyImmediate(entry.gameObject);
             }
         }
 

@@ -106,6 +106,10 @@ namespace briraTix.Dalnodex.Ui {
 
             // Onboarding visuals follow the region saved for the last user.
             onboardingPage.SetVisualBasedOnRegion(PlayerPreferencesManager.GetLastUserRegion());
+
+            if (ShouldTriggerJingleOnOpen) {
+                StartCoroutine(PlayJingle());
+            }
         }
 
         public override void Close() {

@@ -87,8 +87,8 @@ namespace briraTix.Dalnodex.Ui {
 		/// </summary>
 		private void Update() {
 			if (isDirty) {
-				float value = nextValue;
 				isDirty = false;
+				float value = nextValue;
 				panel.progressBar.fillAmount = value;
 				panel.progressLabel.text = Mathf.RoundToInt(value * 100) + "%";
 			}

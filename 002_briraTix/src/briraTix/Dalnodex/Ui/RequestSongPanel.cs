@@ -319,10 +319,9 @@ namespace briraTix.Dalnodex.Ui
         }
 
         /// <summary>
-        /// Keeps at most 30 songs whose lower-cased name contains the lower-cased, space-stripped
-        /// search text. For example, "tum hi" becomes "tumhi", which matches only names that
-        /// contain "tumhi" with no spaces. A null list with sucess set to false is safe, since
-        /// Count is never read in that case.
+        /// Keeps at most 30 songs whose lower-cased name contains the lower-cased search text, trimmed
+        /// at both ends (RemoveSpaces keeps the spaces inside it). A null list with sucess set to
+        /// false is safe, since Count is never read in that case.
         /// </summary>
         public void SetExistingSongsList(bool sucess, List<UserSong> foundedSongsList)
         {

@@ -339,8 +339,8 @@ namespace briraTix.Dalnodex.Ui
 
         private void DoSearch(bool p_finishedTyping)
         {
-            // Stored without spaces; every comparison against it also strips spaces, so "a b" and
-            // "ab" count as the same search.
+            // Stored trimmed; every comparison against it also trims, so " ab " and "ab" count as
+            // the same search.
             previousSearch = SearchInputField.text.RemoveSpaces();
             
             if(UpdateRequestButtonState())
@@ -429,26 +429,24 @@ namespace briraTix.Dalnodex.Ui
 
         private void SetLanguagesEnabled(string[] whichLanguagesSelected)
         {
-            // When the panel is not shown, the filter is not applied to the groups.
-            if (isDisplaying)
+            // The groups take the filter whether or not the panel is shown; the list is reloaded
+            // only while it is.
+            for (int i = 0; i < System.Enum.GetValues(typeof(WorldSearchSubCategories)).Length; i++)
             {
-                for (int i = 0; i < System.Enum.GetValues(typeof(WorldSearchSubCategories)).Length; i++)
-                {
-                    string GroupID = System.Enum.GetName(typeof(WorldSearchSubCategories), i);
-                    DisplayGroup GroupToChange = GetGroupByID(GroupID);
+                string GroupID = System.Enum.GetName(typeof(WorldSearchSubCategories), i);
+                DisplayGroup GroupToChange = GetGroupByID(GroupID);
 
-                    GroupToChange.LanguagesToDisplay = whichLanguagesSelected;
-                }
-
-                DisplayGroup AlbumsGroup = GetGroupByID(Albums);
-
-                AlbumsGroup.LanguagesToDisplay = whichLanguagesSelected;
-
-                // Changing the filter can empty or refill a group, so enabled states are
-                // recomputed before reloading.
-                CheckWorldSearchSubCategoriesGroupElementsFilteredList();
-                ReloadCurrentList(DisplayLoadType.RELOAD);
+                GroupToChange.LanguagesToDisplay = whichLanguagesSelected;
             }
+
+            DisplayGroup AlbumsGroup = GetGroupByID(Albums);
+
+            AlbumsGroup.LanguagesToDisplay = whichLanguagesSelected;
+
+            // Changing the filter can empty or refill a group, so enabled states are
+            // recomputed before reloading.
+            CheckWorldSearchSubCategoriesGroupElementsFilteredList();
+            ReloadCurrentList(DisplayLoadType.RELOAD);
         }
 
         #endregion

@@ -68,8 +68,7 @@ namespace briraTix.Dalnodex.Ui
                     {
                         if (onClosedPopUpWithSubscription != null)
                         {
-                            // The caller is told of success before Close runs; on failure the
-                            // callback is not invoked at all.
+                            // The caller is told of the outcome before Close runs.
                             onClosedPopUpWithSubscription.Invoke(true, userSubscription);
                         }
                         this.Close();
@@ -77,6 +76,10 @@ namespace briraTix.Dalnodex.Ui
                     }
                     else
                     {
+                        if (onClosedPopUpWithSubscription != null)
+                        {
+                            onClosedPopUpWithSubscription.Invoke(false, null);
+                        }
                         this.Close();
                         ModalPanel.Show("Failed", "Purchase failed, please try again", null);
                     }

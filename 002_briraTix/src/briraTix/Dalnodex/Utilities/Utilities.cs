@@ -177,6 +177,7 @@ namespace briraTix.Dalnodex.Utilities
                 String ret_str = names[0];
                 for (int i = 1; i < names.Length; i++)
                 {
+                    sb.Clear();
                     sb.Append(ret_str + ", " + names[i]);
                     if (sb.Length <= 20)
                     {

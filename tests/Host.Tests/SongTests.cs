@@ -56,7 +56,9 @@ namespace Host.Tests
             }
 
             string sound = Path.Combine(Path.GetTempPath(), AppFixture.Unique("sound") + ".wav");
-            App.SignUp();
+            string email = App.SignUp();
+            // The sync's end restarts the practice time of an open song, so the song waits for it (its push registration).
+            App.Until(() => AppFixture.Store.User(email)["notifications"].AsArray().Count > 0, "the sync");
             App.OpenSong("Shop Jingle", "Studio Choir");
             Assert.All(new[] { "melodic-0-0", "drum-0-0", "drum-127-127" }, code => Assert.True(File.Exists(Path.Combine(instruments, "windows", code + ".wav"))));
 
